@@ -1,0 +1,7 @@
+namespace BravoRo.Service.Entity {
+	public class DataUseQueryAdapter {
+		public DataUseQueryAdapter() {
+
+		}
+	}
+}

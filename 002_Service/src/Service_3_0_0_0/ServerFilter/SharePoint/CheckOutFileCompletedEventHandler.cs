@@ -1,0 +1,7 @@
+using System.Web.Services;
+
+namespace BravoRo.SharePointLists {
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "2.0.50727.3053")]
+    public delegate void CheckOutFileCompletedEventHandler(object sender, CheckOutFileCompletedEventArgs e);
+}

@@ -1,0 +1,15 @@
+using BravoRo.Service.Entity;
+using BravoRo.Service.Util;
+
+namespace BravoRo.Service.Worker
+{
+	internal class XmlxCollectionInsertWorker
+	{
+		public static void xCollectionInsert(Form form,XmlToEditContext context)
+		{
+			XmlXmlToEditContainerWorker.parseContainer(context);
+			XmlXmlToEditParentWorker.parseParent(context);
+			XmlXmlToEditInsertWorker.insert(form,context,XmlXmlToEditInsertWorker.Insert_Last);
+		}
+	}
+}

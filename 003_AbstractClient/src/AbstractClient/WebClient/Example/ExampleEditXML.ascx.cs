@@ -1,0 +1,48 @@
+using System;
+using System.Web;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using BravoRo.ServiceClient;
+
+namespace BravoRo.ServiceWebClient
+{
+	/// <summary>
+	///		Summary description for ExampleEditXML.
+	/// </summary>
+	public class ExampleEditXML : System.Web.UI.UserControl
+	{
+		protected System.Web.UI.WebControls.Label xdoc;
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			String xsnURI = Page.Request.Params["xdoc_param_xsn_uri"];
+			String xmlData = Page.Request.Params["xdoc_param_xml"];
+			Form form = JetProxyHelper.getInstance().buildFormByXML(xsnURI, xmlData, "");
+			
+			if (!form.Error) 
+			{
+				xdoc.Text = form.Xhtml;
+			}
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		///		Required method for Designer support - do not modify
+		///		the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using BravoRo.ServiceClient;
+
+
+namespace BravoRo.ServiceWebClient
+{
+	/// <summary>
+	///	XML Form toolkit router.
+	/// </summary>
+	public class xdoc : System.Web.UI.Page
+	{
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+
+		}
+
+		override protected void Render(HtmlTextWriter output) 
+		{
+			try 
+			{
+				Form form = JetProxyHelper.getInstance().updateForm(Page.Request, "");
+				output.Write(form.Xhtml);
+				output.Close();
+			}
+			catch (Exception e) 
+			{
+				Response.Write(e.StackTrace);
+				output.Close();
+			}
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		///		Required method for Designer support - do not modify
+		///		the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}
