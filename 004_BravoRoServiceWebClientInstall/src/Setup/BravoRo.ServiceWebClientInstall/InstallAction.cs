@@ -15,9 +15,9 @@ namespace BravoRo.ServiceWebClientInstall
 		{
 			//setting variable
 			string dir = Context.Parameters["assemblypath"];
-			dir = dir.Substring (0, dir.LastIndexOf("\\"));
-			dir = dir.Substring (0, dir.LastIndexOf ("\\"));
-			string infoFilePath = dir + "\\" + infoFile;
+			dir = dir.Substring (0, dir.LastIndexOf(Path.DirectorySeparatorChar));
+			dir = dir.Substring (0, dir.LastIndexOf (Path.DirectorySeparatorChar));
+			string infoFilePath = Path.Combine (dir, infoFile);
 			string vdir = Context.Parameters["VDir"];
 			string iport = Context.Parameters["Port"];
 			if (vdir == "" || iport == "")
@@ -42,7 +42,7 @@ namespace BravoRo.ServiceWebClientInstall
 				if (sw != null) {sw.Close ();}
 			}
 
-			string launchPath = dir + "\\Launch.bat";
+			string launchPath = Path.Combine (dir, "Launch.bat");
 			try
 			{
 				sw = new StreamWriter (launchPath);
@@ -56,7 +56,7 @@ namespace BravoRo.ServiceWebClientInstall
 			{
 				if (sw != null) {sw.Close ();}
 			}
-			string mgrPath = dir + "\\Manager.bat";
+			string mgrPath = Path.Combine (dir, "Manager.bat");
 			try
 			{
 				sw = new StreamWriter (mgrPath);
