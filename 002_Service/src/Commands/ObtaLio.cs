@@ -2,9 +2,7 @@ using System.Xml;
 using System.Xml.XPath;
 using BravoRo.Service.Entity;
 using BravoRo.Service.Util;
-using BravoRo.Service.Exceptions;
 using System.Collections;
-using BravoRo.Service.Integration.Event;
 using BravoRo.Service.Worker;
 
 namespace BravoRo.Service {

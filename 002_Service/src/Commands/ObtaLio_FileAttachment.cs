@@ -4,7 +4,6 @@ using BravoRo.Service.Entity;
 
 using BravoRo.Service.Worker;
 using BravoRo.Service.Util;
-using BravoRo.Service.AssemblyControl;
 
 namespace BravoRo.Service {
 	public class ObtaLioFileAttachment {

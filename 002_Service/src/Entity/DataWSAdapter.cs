@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using BravoRo.Service.Serialization;
 
 namespace BravoRo.Service.Entity
 {

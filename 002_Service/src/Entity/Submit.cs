@@ -1,5 +1,4 @@
 using System;
-using BravoRo.Service.Serialization;
 
 namespace BravoRo.Service.Entity
 {

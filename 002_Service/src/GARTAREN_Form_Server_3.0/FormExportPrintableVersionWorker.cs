@@ -9,7 +9,6 @@ using System.Xml.XPath;
 using System.Xml.Xsl;
 using System.Collections;
 using System.IO;
-using Microsoft.Office.Interop.InfoPath.SemiTrust;
 
 namespace BravoRo.Service.Worker
 {

@@ -79,7 +79,7 @@ namespace BravoRo.Service.ManagedCode
                     DataObjectDBQueryWorker.queryDoc(this.form, this.adoAdapter);
                     return;
                 }
-                foreach (DataObject dataObj in this.form.Manifest.DataObjectList)
+                foreach (Entity.DataObject dataObj in this.form.Manifest.DataObjectList)
                 {
                     if (dataObj.AdoAdapter != null
                         && dataObj.AdoAdapter.Equals(queryAdapter))

@@ -6,7 +6,6 @@ namespace BravoRo.Service.Util {
 	using System.Globalization;
 	
 	using BravoRo.Service.Entity;
-	using BravoRo.Service.Constant;
 	
 	public class DateFormater {
 		public static string format(Form form, XmlNode node, string value, 

@@ -8,7 +8,6 @@ namespace BravoRo.Service.Util {
 	using System.Web;
 	using System.Web.SessionState;
 	
-	using BravoRo.Service.Constant;
 	using BravoRo.Service.Entity;
 	using BravoRo.Service.Worker;
 	

@@ -5,7 +5,6 @@ namespace BravoRo.Service.Util {
 	using System.Threading;
 	
 	using BravoRo.Service.Entity;
-	using BravoRo.Service.Constant;
 	
 	public class TypeFormat {
 		private string type;

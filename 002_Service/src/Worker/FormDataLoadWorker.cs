@@ -4,7 +4,6 @@ using System.Text;
 using BravoRo.Service.Entity;
 using System.Xml;
 using BravoRo.Service.Util;
-using BravoRo.Service.PluginInterface;
 
 namespace BravoRo.Service.Worker
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BravoRo.Service.Entity;
 using BravoRo.Service.Util;
-using BravoRo.Service.PluginInterface;
 
 namespace BravoRo.Service.Worker
 {

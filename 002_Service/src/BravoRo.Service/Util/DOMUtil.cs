@@ -11,6 +11,15 @@ namespace BravoRo.Service.Util
 	/// <summary> Provide convenient method to handle xml dom object</summary>
 	public class DOMUtil
 	{
+		/// <summary>What a selectNodes caller expects, passed as its minCount (cast to int)</summary>
+		public enum XPathResultType
+		{
+			/// <summary>any result, possibly empty</summary>
+			XPFT_ANY = 0,
+			/// <summary>a node-set of at least one node</summary>
+			XPFT_NODE_SET = 1
+		}
+
 		static public System.String getNodeJetId(XmlNode node)
 		{
 			System.String nodeJetId = null;

@@ -19,7 +19,7 @@ namespace BravoRo.Service.Worker {
                     ScriptControlContext.buildContext(scriptSource, form);
                 }
                 XDocument xtDocument = form.ScriptControlContext.XDocument;
-                XApplication application = form.ScriptControlContext.Application;
+                Application application = form.ScriptControlContext.Application;
                 DocEvent docEventObject = new DocEvent(xtDocument);
                 MSScriptControl.ScriptControl scriptControl = form.ScriptControlContext.ScriptControl;
                 foreach (Procedure procedure in scriptControl.Procedures) {

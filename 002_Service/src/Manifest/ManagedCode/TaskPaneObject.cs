@@ -8,7 +8,6 @@ namespace BravoRo.Service.ManagedCode {
 	using Microsoft.Office.Interop.InfoPath.SemiTrust;
 	
 	using BravoRo.Service.Entity;
-	using BravoRo.Service.Constant;
 	
 	public class TaskPaneObject : Microsoft.Office.Interop.InfoPath.SemiTrust.TaskPaneObject,
 		Microsoft.Office.Interop.InfoPath.SemiTrust.TaskPane {

@@ -6,7 +6,6 @@ using System.Web;
 using BravoRo.Service.Util;
 using Microsoft.Office.Interop.InfoPath.SemiTrust;
 using System.Web.Services.Protocols;
-using BravoRo.Service.Soap;
 using System.Threading;
 using System.Xml.XPath;
 using Microsoft.Win32;

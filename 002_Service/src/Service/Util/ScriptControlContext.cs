@@ -79,7 +79,7 @@ namespace BravoRo.Service.Util
 		}
 		public static void Release(Form form) {
 			
-			if(form.ScriptControlContext != null) {
+			if(form.ScriptControlContext != null && System.Runtime.InteropServices.Marshal.IsComObject(form.ScriptControlContext.ScriptControl)) {
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(form.ScriptControlContext.ScriptControl);				
 			}
 		}

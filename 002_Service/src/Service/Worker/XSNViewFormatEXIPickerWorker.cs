@@ -9,6 +9,7 @@ using System.Xml;
 using System.Xml.XPath;
 using BravoRo.Service.Entity;
 using BravoRo.Service.Util;
+using View = BravoRo.Service.Entity.View;
 
 namespace BravoRo.Service.Worker
 {

@@ -13,7 +13,7 @@ namespace BravoRo.Service.Worker
         {
             XmlToEdit xmlToEdit = context.XmlToEdit;
             XmlElement root = context.Doc.DocumentElement;
-            Hashtable contextIdList = context.ContextIdList;
+            ArrayList contextIdList = context.ContextIdList;
 
             ArrayList chooseFragmentList = xmlToEdit.ChooseFragmentList;
 

@@ -3,7 +3,6 @@ namespace BravoRo.Service.Util {
     using System.Web;
     using System.Web.Services;
     using System.Web.Services.Protocols;
-    using BravoRo.InfoPath.Errors;
     using System.Collections.Specialized;
     using System.Web.UI.WebControls;
     using System.Configuration;

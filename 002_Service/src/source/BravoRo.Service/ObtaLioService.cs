@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Web;
 
 using BravoRo.Service.Util;
-using BravoRo.Service.XSN;
 using BravoRo.Service.Entity;
 using BravoRo.Service.Manager;
 using BravoRo.Service.Worker;

@@ -8,9 +8,9 @@ namespace BravoRo.Service.ManagedCode
 	public class ViewInfo : ViewInfoObject, Microsoft.Office.Interop.InfoPath.SemiTrust.ViewInfo
 	{
 		private Manifest manifest;
-		private View view;
+		private Entity.View view;
 
-		public ViewInfo( Manifest mani, View vw )
+		public ViewInfo( Manifest mani, Entity.View vw )
 		{
 			manifest = mani;
 			view = vw;

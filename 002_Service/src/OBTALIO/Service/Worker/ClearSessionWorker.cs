@@ -6,7 +6,6 @@ using System.Collections;
 using System.Data;
 using System.Resources;
 
-using BravoRo.Service.Exception;
 using BravoRo.Service.Entity;
 using BravoRo.Service.Util;
 

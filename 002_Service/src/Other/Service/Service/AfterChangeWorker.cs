@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Xml;
 using Microsoft.Office.Interop.InfoPath.SemiTrust;
 
-using BravoRo.Service.Exception;
 using BravoRo.Service.Util;
 using BravoRo.Service.ManagedCode;
 

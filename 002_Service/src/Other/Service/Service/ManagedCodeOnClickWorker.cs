@@ -5,7 +5,6 @@ using System.Xml;
 
 using Microsoft.Office.Interop.InfoPath.SemiTrust;
 
-using BravoRo.Service.Exception;
 using BravoRo.Service.Util;
 using BravoRo.Service.ManagedCode;
 

@@ -3,7 +3,6 @@ using System.Xml;
 using MSScriptControl;
 
 using BravoRo.Service.Util;
-using BravoRo.Service.Exception;
 
 namespace BravoRo.Service.Worker
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using BravoRo.Service.Entity;
-using BravoRo.Service.Expression;
 using System.Xml;
 using BravoRo.Service.Util;
 using BravoRo.Service.XPath;

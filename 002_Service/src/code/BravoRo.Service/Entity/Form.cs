@@ -7,7 +7,6 @@ using Microsoft.Office.Interop.InfoPath.SemiTrust;
 using BravoRo.Service.Util;
 using BravoRo.Service.ManagedCode;
 using Microsoft.Win32;
-using BravoRo.Service.InterceptorEx;
 
 using BravoRo.Service.Worker;
 

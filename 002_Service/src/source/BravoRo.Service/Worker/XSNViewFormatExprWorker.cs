@@ -1,11 +1,9 @@
 using System;
 using System.Xml;
 
-using BravoRo.Service.XSN;
 using BravoRo.Service.Util;
 using BravoRo.Service.Entity;
 using BravoRo.Service.XPath;
-using BravoRo.Service.XPath.Axis;
 
 namespace BravoRo.Service.Worker
 {

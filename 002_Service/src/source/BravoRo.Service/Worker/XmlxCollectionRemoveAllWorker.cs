@@ -1,11 +1,8 @@
 using BravoRo.Service.Entity;
 using BravoRo.Service.Util;
-using BravoRo.Service.Action;
 using BravoRo.Service.Manager;
 
 using BravoRo.Service.XPath;
-using BravoRo.Service.XPath.Composites;
-using BravoRo.Service.XPath.Axis;
 
 namespace BravoRo.Service.Worker
 {

@@ -26,7 +26,7 @@ namespace BravoRo.Service.Worker
 
 				string strValue = eleRoles.GetAttribute("default");
 				if (strValue.Length <=0)
-					throw new Service.Exception.ObtaLioException("Cannot find roles - default attribute.", "XMRPW01");
+					throw new ObtaLioException("Cannot find roles - default attribute.", "XMRPW01");
 				apiRoles.DefaultRole = strValue;
 
 				strValue = eleRoles.GetAttribute("initiator");
@@ -39,7 +39,7 @@ namespace BravoRo.Service.Worker
 				{
 					strValue = eleRole.GetAttribute("name");
 					if (strValue.Length <= 0)
-						throw new Service.Exception.ObtaLioException("Cannot find role - name attribute.", "XMRPW02");
+						throw new ObtaLioException("Cannot find role - name attribute.", "XMRPW02");
 					roleList.Add(strValue);
 				}
 
@@ -64,12 +64,12 @@ namespace BravoRo.Service.Worker
                                 
                                 string memberOf = eleCurrent.GetAttribute("memberOf");
                                 if (memberOf.Length <= 0)
-                                    throw new Service.Exception.ObtaLioException("Cannot find getUserNameFromData - memberOf attribute.", "XMRPW03");
+                                    throw new ObtaLioException("Cannot find getUserNameFromData - memberOf attribute.", "XMRPW03");
                                 membership.MemberOf = memberOf;
 
                                 string select = eleCurrent.GetAttribute("select");
                                 if (select.Length <= 0)
-                                    throw new Service.Exception.ObtaLioException("Cannot find getUserNameFromData - select attribute.", "XMRPW04");
+                                    throw new ObtaLioException("Cannot find getUserNameFromData - select attribute.", "XMRPW04");
                                 membership.Select = select;
 
                                 string dataObject = eleCurrent.GetAttribute("dataObject");
@@ -85,12 +85,12 @@ namespace BravoRo.Service.Worker
                                 
                                 string memberOf = eleCurrent.GetAttribute("memberOf");
                                 if (memberOf.Length <= 0)
-                                    throw new Service.Exception.ObtaLioException("Cannot find userName - memberOf attribute.", "XMRPW03");
+                                    throw new ObtaLioException("Cannot find userName - memberOf attribute.", "XMRPW03");
                                 membership.MemberOf = memberOf;
 
                                 string Name = eleCurrent.GetAttribute("name");
                                 if (Name.Length <= 0)
-                                    throw new Service.Exception.ObtaLioException("Cannot find userName - name attribute.", "XMRPW04");
+                                    throw new ObtaLioException("Cannot find userName - name attribute.", "XMRPW04");
                                 membership.NameList = parseNameList(Name);
 
                                 membershipList.Add(membership);
@@ -102,12 +102,12 @@ namespace BravoRo.Service.Worker
                             
                                 string memberOf = eleCurrent.GetAttribute("memberOf");
                                 if (memberOf.Length <= 0)
-                                    throw new Service.Exception.ObtaLioException("Cannot find group - memberOf attribute.", "XMRPW03");
+                                    throw new ObtaLioException("Cannot find group - memberOf attribute.", "XMRPW03");
                                 membership.MemberOf = memberOf;
 
                                 string Name = eleCurrent.GetAttribute("name");
                                 if (Name.Length <= 0)
-                                    throw new Service.Exception.ObtaLioException("Cannot find group - name attribute.", "XMRPW04");
+                                    throw new ObtaLioException("Cannot find group - name attribute.", "XMRPW04");
                                 membership.NameList = parseNameList(Name);
 
                                 membershipList.Add(membership);    

@@ -1,4 +1,3 @@
-using Microsoft.Office.Interop.InfoPath.SemiTrust;
 using System;
 using System.Collections;
 using System.Text;

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using BravoRo.Service.Entity;
-using BravoRo.Service.Configuration;
 using BravoRo.Service.Util;
 
 namespace BravoRo.Service.Manager

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="BravoRo.ServiceWebClient.ExampleXMLControl" AutoEventWireup="false" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="BravoRo.ServiceWebClient.xdoc" AutoEventWireup="false" %>

@@ -1,0 +1,90 @@
+// Plain stand-in for Microsoft SharePoint (a host program), keeping the site in a local folder.
+// Web part base class and the attributes 001's web parts use; the WebControls namespace only has to exist.
+using System;
+using System.Web;
+using System.Web.Configuration;
+using System.Web.UI;
+
+namespace Microsoft.SharePoint.WebPartPages
+{
+    public class WebPart : System.Web.UI.WebControls.WebParts.WebPart
+    {
+        // Subclasses write their content here, as in SharePoint.
+        protected virtual void RenderWebPart(HtmlTextWriter output)
+        {
+        }
+
+        // As in SharePoint, the part's own output replaces the panel's: Mono's WebPart cannot render the <div>
+        // (its Direction throws NotImplementedException).
+        protected override void Render(HtmlTextWriter writer)
+        {
+            RenderWebPart(writer);
+        }
+
+        // "_WPR_" becomes the web part resources URL: the appSetting Microsoft.SharePoint.WebPartResources
+        // ("~/" allowed), else the application path ("" at the root), with no trailing slash.
+        public string ReplaceTokens(string input)
+        {
+            if (input == null)
+            {
+                return null;
+            }
+            string wpr = WebConfigurationManager.AppSettings["Microsoft.SharePoint.WebPartResources"];
+            if (string.IsNullOrEmpty(wpr))
+            {
+                wpr = HttpRuntime.AppDomainAppVirtualPath ?? "/";
+            }
+            else if (wpr.StartsWith("~"))
+            {
+                wpr = VirtualPathUtility.ToAbsolute(wpr);
+            }
+            return input.Replace("_WPR_", wpr.TrimEnd('/'));
+        }
+    }
+
+    public enum Storage
+    {
+        Personal
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class WebPartStorageAttribute : Attribute
+    {
+        public WebPartStorageAttribute(Storage storage)
+        {
+            Storage = storage;
+        }
+
+        public Storage Storage { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class FriendlyNameAttribute : Attribute
+    {
+        public FriendlyNameAttribute(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+    }
+}
+
+namespace Microsoft.SharePoint.WebControls
+{
+    public class SPControl : Control
+    {
+    }
+}
+
+namespace Microsoft.SharePoint.Utilities
+{
+    public static class SPEncode
+    {
+        // Decodes %XX escapes; '+' stays as it is (URL path rules).
+        public static string UrlDecodeAsUrl(string url)
+        {
+            return Uri.UnescapeDataString(url);
+        }
+    }
+}
