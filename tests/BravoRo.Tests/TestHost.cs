@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
+using System.Xml;
 using Xunit;
 
 // the registry is static per AppDomain and the licence allows one XSN: the tests run one at a time
@@ -18,7 +20,8 @@ namespace BravoRo.Tests
         public void Run(Action body, string root)
         {
             TestHost.Root = root;
-            body();
+            try { body(); }
+            catch (Exception e) { throw new Exception(e.ToString()); }  // xunit's exceptions do not cross AppDomains
         }
     }
 
@@ -77,12 +80,29 @@ namespace BravoRo.Tests
             finally { AppDomain.Unload(host.Domain); }
         }
 
+        /// <summary>What a page posts back: the named inputs of the form's XHTML, with the given names set to new values.</summary>
+        public static string PostBack(string xhtml, params string[] nameAndValue)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(xhtml);
+            var values = new NameValueCollection();
+            foreach (XmlElement input in doc.SelectNodes("//*[local-name()='input'][@name]"))
+                values[input.GetAttribute("name")] = input.GetAttribute("value");
+            for (int i = 0; i < nameAndValue.Length; i += 2) values[nameAndValue[i]] = nameAndValue[i + 1];
+            return string.Join("&", Array.ConvertAll(values.AllKeys, k => HttpUtility.UrlEncode(k) + "=" + HttpUtility.UrlEncode(values[k])));
+        }
+
+        // one user per application: every request shares the session
+        static HttpSessionStateContainer session;
+
         /// <summary>A request's HttpContext with a session, as ASP.NET hands one to a page; query carries the posted parameters.</summary>
         public static HttpContext Context(string query = "")
         {
             var context = new HttpContext(new SimpleWorkerRequest("xdoc.aspx", query, new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString(),
-                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            if (session == null)
+                session = new HttpSessionStateContainer(Guid.NewGuid().ToString(), new SessionStateItemCollection(), new HttpStaticObjectsCollection(),
+                    20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            SessionStateUtility.AddHttpSessionStateToContext(context, session);
             HttpContext.Current = context;
             return context;
         }
