@@ -23,10 +23,12 @@ namespace BravoRo.Tests
         public void InstallWritesWebInfoAndLaunchers()
         {
             string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            NewAction(root, "obtalio", "8090").Install(new Hashtable());
+            InstallAction action = NewAction(root, "obtalio", "8090");
+            action.Install(new Hashtable());
             Assert.Contains("http://localhost:8090/obtalio/ObtaLio Service .NET Web Client.csproj", File.ReadAllText(Path.Combine(root, "ObtaLio Service .NET Web Client.csproj.webinfo")));
             Assert.Contains("localhost:8090/obtalio/Index.aspx", File.ReadAllText(Path.Combine(root, "Launch.bat")));
             Assert.Contains("localhost:8090/obtalio/Manager.aspx", File.ReadAllText(Path.Combine(root, "Manager.bat")));
+            action.Uninstall(new Hashtable());
         }
 
         [Fact]
