@@ -78,9 +78,9 @@ namespace BravoRo.Tests
         }
 
         /// <summary>A request's HttpContext with a session, as ASP.NET hands one to a page; query carries the posted parameters.</summary>
-        public static HttpContext Context(string query = "")
+        public static HttpContext Context(string query = "", string page = "xdoc.aspx", TextWriter output = null)
         {
-            var context = new HttpContext(new SimpleWorkerRequest("xdoc.aspx", query, new StringWriter()));
+            var context = new HttpContext(new SimpleWorkerRequest(page, query, output ?? new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString(),
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
