@@ -1,6 +1,8 @@
 // Stand-in for Microsoft's MSScriptControl COM Script Control that hands JScript to Jint.
 // It holds only what this project uses. VBScript (or any other language) is not supported.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using Acornima.Ast;
 using Jint;
 using Jint.Runtime.Interop;
@@ -65,6 +67,7 @@ namespace MSScriptControl
                         options.SetTypeResolver(new TypeResolver { MemberNameComparer = StringComparer.OrdinalIgnoreCase });
                         if (Timeout > 0) options.TimeoutInterval(TimeSpan.FromMilliseconds(Timeout));
                     });
+                    engine.SetValue("Enumerator", TypeReference.CreateTypeReference(engine, typeof(Enumerator)));
                 }
                 return engine;
             }
@@ -77,5 +80,24 @@ namespace MSScriptControl
                 throw new NotSupportedException("Script language '" + value + "' is not supported by this stand-in for "
                     + "MSScriptControl, which hands only JScript to Jint: VBScript is not supported.");
         }
+    }
+
+    // JScript's built-in Enumerator (new Enumerator(collection); atEnd, item, moveNext, moveFirst), which InfoPath
+    // form code uses to walk node lists. The collection is read once, as a JScript Enumerator does.
+    public class Enumerator
+    {
+        private readonly List<object> items = new List<object>();
+        private int index;
+
+        public Enumerator(object collection)
+        {
+            if (collection is IEnumerable)
+                foreach (object item in (IEnumerable)collection) items.Add(item);
+        }
+
+        public bool atEnd() { return index >= items.Count; }
+        public object item() { return atEnd() ? null : items[index]; }
+        public void moveNext() { index++; }
+        public void moveFirst() { index = 0; }
     }
 }

@@ -1,12 +1,16 @@
 // Stand-in for Microsoft's Microsoft.Office.Interop.InfoPath.SemiTrust interop assembly (InfoPath's object model).
 // It holds only the types and members this project uses. The project implements these interfaces
-// (classes in BravoRo.Service.ManagedCode) and calls no member through them.
+// (classes in BravoRo.Service.ManagedCode) and calls no member through them; the few members declared
+// are those managed form code uses (the DOM, an event's site, reporting an error, the return status).
 // Some edges run opposite to the real PIA (_XDocument2 : XDocument, Window2 : WindowObject,
 // TaskPaneObject : TaskPane) because the project's classes are declared against these shapes.
 namespace Microsoft.Office.Interop.InfoPath.SemiTrust
 {
     // Document and application
-    public interface XDocument { }
+    public interface XDocument
+    {
+        IXMLDOMDocument DOM { get; }
+    }
     public interface _XDocument2 : XDocument { }
     public interface XDocumentsCollection { }
     public interface Application { }
@@ -71,9 +75,16 @@ namespace Microsoft.Office.Interop.InfoPath.SemiTrust
 
     // Event objects
     public interface DocEvent { }
-    public interface DocReturnEvent { }
+    public interface DocReturnEvent
+    {
+        bool ReturnStatus { get; set; }
+    }
     public interface DocActionEvent { }
-    public interface DataDOMEvent { }
+    public interface DataDOMEvent
+    {
+        IXMLDOMNode Site { get; }
+        ErrorObject ReportError(object varNode, string bstrShortErrorMessage, bool fSiteIndependent);
+    }
     public interface MergeEvent { }
     public interface VersionUpgradeEvent { }
 }

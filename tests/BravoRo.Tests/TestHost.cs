@@ -1,9 +1,11 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
+using Microsoft.CSharp;
 using Xunit;
 
 // the registry is static per AppDomain and the licence allows one XSN: the tests run one at a time
@@ -18,7 +20,9 @@ namespace BravoRo.Tests
         public void Run(Action body, string root)
         {
             TestHost.Root = root;
-            body();
+            // xunit's assertion exceptions cannot cross into the test's AppDomain: their text does
+            try { body(); }
+            catch (Exception e) { throw new Exception(e.ToString()); }
         }
     }
 
@@ -45,7 +49,8 @@ namespace BravoRo.Tests
             string dir = Path.Combine(Path.GetTempPath(), "xsn-" + Guid.NewGuid());
             Directory.CreateDirectory(dir);
             foreach (string file in Directory.GetFiles(Path.Combine(Root, "tests", "BravoRo.Tests", "Data", name)))
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+                if (file.EndsWith(".cs")) Compile(file, Path.Combine(dir, Path.GetFileNameWithoutExtension(file) + ".dll"));
+                else File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
             for (int i = 0; i < fileAndText.Length; i += 2)
             {
                 string path = Path.Combine(dir, fileAndText[i]);
@@ -57,6 +62,16 @@ namespace BravoRo.Tests
             byte[] bytes = File.ReadAllBytes(Path.Combine(dir, "out.cab"));
             Directory.Delete(dir, true);
             return bytes;
+        }
+
+        /// <summary>Form code, as InfoPath builds it into the XSN: a library against the InfoPath interop (here its stand-in) and ObtaLio's.</summary>
+        static void Compile(string source, string dll)
+        {
+            var options = new CompilerParameters(new[] { "System.dll", "System.Xml.dll",
+                typeof(Microsoft.Office.Interop.InfoPath.SemiTrust.InfoPathEventHandlerAttribute).Assembly.Location,
+                typeof(BravoRo.Service.ObtaLioService).Assembly.Location }, dll);
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromFile(options, source);
+            if (results.Errors.HasErrors) throw new InvalidOperationException(results.Errors[0].ToString());
         }
 
         /// <summary>
@@ -77,12 +92,15 @@ namespace BravoRo.Tests
             finally { AppDomain.Unload(host.Domain); }
         }
 
+        // one browser: the requests of a test application share its session
+        static readonly SessionStateItemCollection SessionItems = new SessionStateItemCollection();
+
         /// <summary>A request's HttpContext with a session, as ASP.NET hands one to a page; query carries the posted parameters.</summary>
         public static HttpContext Context(string query = "")
         {
             var context = new HttpContext(new SimpleWorkerRequest("xdoc.aspx", query, new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString(),
-                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test-session",
+                SessionItems, new HttpStaticObjectsCollection(), 20, false, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
             return context;
         }

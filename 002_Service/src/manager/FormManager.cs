@@ -97,7 +97,7 @@ namespace BravoRo.Service.Manager
             }
 
             StringBuilder xmlSB = new StringBuilder();
-            xmlSB.Append(DOMUtil.toString(form.XmlDoc));
+            xmlSB.Append(DOMUtil.toString(form.WholeXmlDoc));
 
             StringBuilder xhtmlSB = new StringBuilder();
             xhtmlSB.Append("<?xml version='1.0' encoding='UTF-8'?>");

@@ -56,6 +56,11 @@ namespace BravoRo.Service.ManagedCode {
 			get { return (IXMLDOMNode)domNodeList[index]; }
 		}
 
+		// the indexer under MSXML's name (COM scripts reach the indexer as item)
+		public IXMLDOMNode item(int index) {
+			return this[index];
+		}
+
 		public static XMLNodeList createXMLNodeList(Form frm, XmlNodeList nodeList, XmlNamespaceManager resolver) {
 			if (nodeList != null) {
 				return new XMLNodeList(frm, nodeList, resolver);

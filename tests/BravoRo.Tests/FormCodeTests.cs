@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Xml;
+using BravoRo.Service;
+using Xunit;
+
+namespace BravoRo.Tests
+{
+    /// <summary>Form code in the XSN: managed (FormCode.dll, built from FormCode.cs) and JScript (script.js); each handler logs to my:log.</summary>
+    public class FormCodeTests
+    {
+        /// <summary>
+        /// Posts back what the page of the form would: every input of its form div, with the given fields (name, value, …) set.
+        /// </summary>
+        static HttpContext Page(ObtaLioForm form, params string[] changes)
+        {
+            Assert.False(form.Error, form.Message);
+            string[] parts = form.Xhtml.Split(new[] { "----$ObtaLio_Separator$----" }, StringSplitOptions.None);
+            var page = new XmlDocument();
+            page.LoadXml(parts.Length > 1 ? "<div id='xdoc_form'>" + parts[1] + "</div>" : form.Xhtml);
+            var fields = new Dictionary<string, string>();
+            foreach (XmlElement input in page.SelectNodes("//div[@id='xdoc_form']/*[@name]"))
+                fields[input.GetAttribute("name")] = input.Name == "textarea" ? input.InnerText : input.GetAttribute("value");
+            for (int i = 0; i < changes.Length; i += 2)
+                fields[changes[i]] = changes[i + 1];
+            var query = new List<string>();
+            foreach (var field in fields)
+                query.Add(HttpUtility.UrlEncode(field.Key) + "=" + HttpUtility.UrlEncode(field.Value));
+            return TestHost.Context(string.Join("&", query));
+        }
+
+        static ObtaLioForm Build()
+        {
+            ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("formcode"));
+            ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "formcode.xsn");
+            Assert.False(form.Error, form.Message);
+            return form;
+        }
+
+        [Fact]
+        public void OnLoadRunsTheFormCode()
+        {
+            // the JScript walks the fields with an Enumerator and reads the first by item()
+            TestHost.InAspNet(() => Assert.Contains("<my:log>cs load;js load my:field1 my:field2 my:log hello;", Build().Xml));
+        }
+
+        [Fact]
+        public void OnAfterChangeRunsForTheChangedField()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_0_my:field1", "xdoc_doc_0_0_my:field1", "bye"));
+                Assert.Contains("cs changed bye;js changed bye;", form.Xml);
+            });
+        }
+
+        [Fact]
+        public void OnClickRunsForTheButton()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "CTRL3_5"));
+                Assert.Contains("cs clicked;js clicked;", form.Xml);
+            });
+        }
+
+        [Fact]
+        public void OnValidateReportsTheFieldError()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_1_my:field2", "xdoc_doc_0_1_my:field2", "11"));
+                Assert.False(form.Valid);
+                Assert.Contains("cs: at most 10", form.Xhtml);
+                Assert.Contains("js: at most 10", form.Xhtml);
+            });
+        }
+
+        [Fact]
+        public void OnSwitchViewRunsWhenTheViewChanges()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "View", "xdoc_param_view_id", "1"));
+                Assert.Contains("Second view", form.Xhtml);
+                Assert.Contains("cs switched;cs switched;", form.Xml);
+            });
+        }
+
+        [Fact]
+        public void OnSubmitRequestRunsOnSubmit()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Submit"));
+                Assert.Contains("cs submitted;", form.Xml);
+                Assert.Contains("The form was submitted successfully.", form.Xhtml);
+            });
+        }
+
+        [Fact]
+        public void ReloadFormRunsOnSaveForm()
+        {
+            TestHost.InAspNet(() =>
+            {
+                // the form's XML is the whole XML that OnSaveForm returns (cached in the session by OnLoad)
+                ObtaLioForm form = ObtaLioService.ReloadForm(Page(Build()));
+                Assert.Contains("cs saved;", form.Xml);
+            });
+        }
+    }
+}
