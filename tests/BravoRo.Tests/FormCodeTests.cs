@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml;
 using BravoRo.Service;
@@ -108,6 +110,63 @@ namespace BravoRo.Tests
                 ObtaLioForm form = ObtaLioService.ReloadForm(Page(Build()));
                 Assert.Contains("cs saved;", form.Xml);
             });
+        }
+
+        [Fact]
+        public void FormCodeMailsTheView()
+        {
+            using (SmtpSink.Start())
+                TestHost.InAspNet(() =>
+                {
+                    ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "CTRL7_5"));
+                    string[] mails = Directory.GetFiles(Path.Combine(SmtpSink.Folder, "new"));
+                    Assert.Single(mails);
+                    string mail = File.ReadAllText(mails[0]).Replace("=\r\n", "").Replace("=\n", "");
+                    Assert.Contains("Subject: The form", mail);
+                    Assert.Contains("Field one:", mail);
+                }, "SmtpServer", "127.0.0.1", "MailFrom", "obtalio@localhost", "TempFolder", Path.GetTempPath());
+        }
+
+        /// <summary>The file a printable version opens: the path of its window.open, in the application's folder.</summary>
+        static string Exported(ObtaLioForm form)
+        {
+            Match path = Regex.Match(form.Xhtml, "window.location.host \\+ '([^']+)'");
+            Assert.True(path.Success, form.Xhtml);
+            return TestHost.MapPath(path.Groups[1].Value);
+        }
+
+        [Fact]
+        public void ExportsThePrintableHtml()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "ObtaLio_ExportHTML4FF"));
+                string html = File.ReadAllText(Exported(form));
+                Assert.StartsWith("<html>", html);
+                Assert.Contains("hello", html);
+            }, "InlineFilePath", "/inline");
+        }
+
+        [Fact]
+        public void ExportsTheMht()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "ObtaLio_ExportMHT"));
+                string mht = File.ReadAllText(Exported(form));
+                Assert.StartsWith("MIME-Version: 1.0", mht);
+                Assert.Contains("hello", mht);
+            }, "InlineFilePath", "/inline");
+        }
+
+        [Fact]
+        public void ExportsThePdfThroughWord()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "ObtaLio_ExportMHT"));
+                Assert.StartsWith("%PDF-", File.ReadAllText(Exported(form)));
+            }, "InlineFilePath", "/inline", "ExportPrintablePDF", "true");
         }
     }
 }

@@ -78,15 +78,21 @@ namespace BravoRo.Tests
         /// Runs the test's body in a fresh ASP.NET application (its own AppDomain, so its own XSN registry and licence),
         /// hosted from the test's output folder.
         /// </summary>
-        public static void InAspNet(Action body)
+        public static void InAspNet(Action body, params string[] settings)
         {
-            // the application's root holds only bin/, a link to the test's output folder
+            // the application's root holds bin/, a link to the test's output folder, and a Web.config with the settings
+            // (BravoRo.Service.name, value, …) and the SMTP port, that of the test's SMTP sink
             string app = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "aspnet");
             if (!Directory.Exists(app))
             {
                 Directory.CreateDirectory(app);
                 Process.Start("ln", "-s .. \"" + Path.Combine(app, "bin") + "\"").WaitForExit();
             }
+            string adds = "";
+            for (int i = 0; i < settings.Length; i += 2)
+                adds += "<add key='BravoRo.Service." + settings[i] + "' value='" + settings[i + 1] + "'/>";
+            File.WriteAllText(Path.Combine(app, "Web.config"), "<configuration><appSettings>" + adds + "</appSettings><system.net><mailSettings>"
+                + "<smtp><network host='127.0.0.1' port='" + SmtpSink.Port + "'/></smtp></mailSettings></system.net></configuration>");
             var host = (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", app);
             try { host.Run(body, Root); }
             finally { AppDomain.Unload(host.Domain); }
@@ -94,6 +100,12 @@ namespace BravoRo.Tests
 
         // one browser: the requests of a test application share its session
         static readonly SessionStateItemCollection SessionItems = new SessionStateItemCollection();
+
+        /// <summary>The path on disk of a URL path of the application.</summary>
+        public static string MapPath(string url)
+        {
+            return Path.Combine(HttpRuntime.AppDomainAppPath, url.TrimStart('/'));
+        }
 
         /// <summary>A request's HttpContext with a session, as ASP.NET hands one to a page; query carries the posted parameters.</summary>
         public static HttpContext Context(string query = "")
@@ -103,6 +115,33 @@ namespace BravoRo.Tests
                 SessionItems, new HttpStaticObjectsCollection(), 20, false, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
             return context;
+        }
+    }
+
+    /// <summary>An SMTP server on 127.0.0.1 (Debian's python3-aiosmtpd) that delivers into the Maildir Folder.</summary>
+    static class SmtpSink
+    {
+        public const int Port = 2525;
+        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "obtalio-mail");
+
+        /// <summary>Starts the server with an empty Maildir; disposing stops it.</summary>
+        public static IDisposable Start()
+        {
+            if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+            var server = Process.Start(new ProcessStartInfo("/usr/bin/python3",
+                "-m aiosmtpd -n -l 127.0.0.1:" + Port + " -c aiosmtpd.handlers.Mailbox " + Folder) { UseShellExecute = false });
+            for (int i = 0; i < 100; i++, System.Threading.Thread.Sleep(100))
+                try { new System.Net.Sockets.TcpClient("127.0.0.1", Port).Close(); return new Stopper(server); }
+                catch (System.Net.Sockets.SocketException) { }
+            server.Kill();
+            throw new InvalidOperationException("the SMTP sink (python3-aiosmtpd) did not start");
+        }
+
+        class Stopper : IDisposable
+        {
+            readonly Process server;
+            public Stopper(Process server) { this.server = server; }
+            public void Dispose() { server.Kill(); server.WaitForExit(); }
         }
     }
 }

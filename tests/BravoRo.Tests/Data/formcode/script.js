@@ -32,6 +32,11 @@ function CTRL3_5::OnClick(eventObj)
 	log("js clicked");
 }
 
+function CTRL7_5::OnClick(eventObj)
+{
+	XDocument.DataAdapters["Email Submit"].Submit();
+}
+
 function msoxd_my_field2::OnValidate(eventObj)
 {
 	if (parseInt(eventObj.Site.nodeTypedValue, 10) > 10)

@@ -10,7 +10,7 @@
 				<div>Field one: <span class="xdTextBox" hideFocus="1" title="" xd:CtrlId="CTRL1" xd:xctname="PlainText" tabIndex="0" xd:binding="my:field1" style="WIDTH: 130px"><xsl:value-of select="my:field1"/></span></div>
 				<div>Field two: <span class="xdTextBox" hideFocus="1" title="" xd:CtrlId="CTRL2" xd:xctname="PlainText" tabIndex="0" xd:binding="my:field2" xd:datafmt="&quot;number&quot;,&quot;numDigits:0;negativeOrder:1;&quot;" style="WIDTH: 130px"><xsl:value-of select="my:field2"/></span></div>
 				<div>Log: <span class="xdTextBox" hideFocus="1" title="" xd:CtrlId="CTRL4" xd:xctname="PlainText" tabIndex="0" xd:binding="my:log" style="WIDTH: 130px"><xsl:value-of select="my:log"/></span></div>
-				<div><input class="langFont" title="" type="button" value="Log a click" xd:CtrlId="CTRL3_5" xd:xctname="Button" tabIndex="0"/></div>
+				<div><input class="langFont" title="" type="button" value="Log a click" xd:CtrlId="CTRL3_5" xd:xctname="Button" tabIndex="0"/><input class="langFont" title="" type="button" value="Mail the form" xd:CtrlId="CTRL7_5" xd:xctname="Button" tabIndex="0"/></div>
 			</body>
 		</html>
 	</xsl:template>
