@@ -1,9 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
+using BravoRo.Service;
 using Xunit;
 
 // the registry is static per AppDomain and the licence allows one XSN: the tests run one at a time
@@ -72,10 +75,35 @@ namespace BravoRo.Tests
                 Directory.CreateDirectory(app);
                 Process.Start("ln", "-s .. \"" + Path.Combine(app, "bin") + "\"").WaitForExit();
             }
+            File.WriteAllText(Path.Combine(app, "Web.config"), WebConfig.Replace("URL", Servers.Url).Replace("ODBC", Servers.Odbc)
+                .Replace("SMTP", "127.0.0.1:" + Servers.Smtp).Replace("TEMP", Path.GetTempPath()));
             var host = (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", app);
             try { host.Run(body, Root); }
             finally { AppDomain.Unload(host.Domain); }
         }
+
+        // the settings that point the data connections at the servers on this machine
+        const string WebConfig = @"<?xml version=""1.0""?>
+<configuration>
+  <configSections>
+    <sectionGroup name=""applicationSettings"" type=""System.Configuration.ApplicationSettingsGroup, System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"">
+      <section name=""BravoRo.Properties.Settings"" type=""System.Configuration.ClientSettingsSection, System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089""/>
+    </sectionGroup>
+  </configSections>
+  <appSettings>
+    <add key=""BravoRo.Service.GlobalConnectionString"" value=""ODBC""/>
+    <add key=""BravoRo.Service.SmtpServer"" value=""SMTP""/>
+    <add key=""BravoRo.Service.MailFrom"" value=""forms@bravoro.test""/>
+    <add key=""BravoRo.Service.TempFolder"" value=""TEMP""/>
+    <add key=""BravoRo.ItemPicker.DataProviderAssembly"" value=""BravoRo.Tests""/>
+  </appSettings>
+  <applicationSettings>
+    <BravoRo.Properties.Settings>
+      <setting name=""BravoRo_Service_SharePointLists_Lists"" serializeAs=""String""><value>URL_vti_bin/Lists.asmx</value></setting>
+      <setting name=""BravoRo_Service_SharePointPeople_People"" serializeAs=""String""><value>URL_vti_bin/People.asmx</value></setting>
+    </BravoRo.Properties.Settings>
+  </applicationSettings>
+</configuration>";
 
         /// <summary>A request's HttpContext with a session, as ASP.NET hands one to a page; query carries the posted parameters.</summary>
         public static HttpContext Context(string query = "")
@@ -84,6 +112,20 @@ namespace BravoRo.Tests
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString(),
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
+            return context;
+        }
+
+        /// <summary>The page's post-back after form: its hidden inputs with the command (and extra "&amp;name=value"s), in the same session.</summary>
+        public static HttpContext PostBack(ObtaLioForm form, string command, string extra = "")
+        {
+            var session = SessionStateUtility.GetHttpSessionStateFromContext(HttpContext.Current);
+            var query = new StringBuilder("xdoc_param_command=" + command + extra);
+            foreach (Match m in Regex.Matches(form.Xhtml, "name=\"([^\"]*)\" value=\"([^\"]*)\""))
+                if (m.Groups[1].Value != "xdoc_param_command")
+                    query.Append("&" + HttpUtility.UrlEncode(m.Groups[1].Value) + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value)));
+            HttpContext context = Context(query.ToString());
+            SessionStateUtility.RemoveHttpSessionStateFromContext(context);
+            SessionStateUtility.AddHttpSessionStateToContext(context, session);
             return context;
         }
     }
