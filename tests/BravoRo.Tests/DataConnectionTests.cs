@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Xml;
 using BravoRo.Service;
 using Xunit;
@@ -132,6 +133,64 @@ namespace BravoRo.Tests
                 form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Query"));
                 Assert.False(form.Error, form.Message);
                 Assert.Contains("<div class=\"found\">Bob found</div>", form.Xhtml);
+            });
+        }
+
+        /// <summary>Data/basic with the submit connection, built and submitted; the submit's messages.</summary>
+        static string Submit(string connections, params string[] more)
+        {
+            Servers.Start();
+            ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", new[] { "manifest.xsf", Manifest(connections) }.Concat(more).ToArray()));
+            ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
+            form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit"));
+            return string.Join(" ", form.InnerForm.ModalMessageList.Cast<object>());
+        }
+
+        [Fact]
+        public void HttpSubmitPostsTheFormToTheUrl()
+        {
+            TestHost.InAspNet(() =>
+            {
+                Submit("<xsf:submit><xsf:useHttpHandler href='" + Servers.Url + "Store.ashx' method='POST'/></xsf:submit>");
+                Assert.Contains("<my:field1>hello</my:field1>", new WebClient().DownloadString(Servers.Url + "Store.ashx"));
+            });
+        }
+
+        [Fact]
+        public void WebServiceSubmitSendsTheFieldsToTheOperation()
+        {
+            TestHost.InAspNet(() =>
+            {
+                Submit("<xsf:submit><xsf:webServiceAdapter name='save' wsdlUrl='" + Servers.Url + "Data.asmx?WSDL' submitAllowed='yes'><xsf:operation name='Save' soapAction='http://bravoro.test/Save' serviceUrl='" + Servers.Url + "Data.asmx'>"
+                    + "<xsf:input source='Save.xml'><xsf:partFragment match='/dfs:myFields/dfs:queryFields/tns:Save/tns:name' replaceWith='/my:myFields/my:field1'/></xsf:input></xsf:operation></xsf:webServiceAdapter></xsf:submit>",
+                    "Save.xml", "<dfs:myFields xmlns:dfs='http://schemas.microsoft.com/office/infopath/2003/dataFormSolution' xmlns:tns='http://bravoro.test/'><dfs:queryFields><tns:Save><tns:name/></tns:Save></dfs:queryFields><dfs:dataFields/></dfs:myFields>");
+                Assert.Equal("Save hello", new WebClient().DownloadString(Servers.Url + "Store.ashx"));
+            });
+        }
+
+        [Fact]
+        public void DavSubmitPutsTheFormInTheFolder()
+        {
+            TestHost.InAspNet(() =>
+            {
+                string file = Guid.NewGuid() + ".xml";
+                string messages = Submit("<xsf:submit><xsf:davAdapter name='dav' submitAllowed='yes'><xsf:folderURL value='" + Servers.Url + "files/forms'/><xsf:fileName value='" + file + "'/></xsf:davAdapter></xsf:submit>");
+                Assert.True(File.Exists(Path.Combine(Servers.Www, "forms", file)), messages);
+                Assert.Contains("<my:field1>hello</my:field1>", File.ReadAllText(Path.Combine(Servers.Www, "forms", file)));
+            });
+        }
+
+        [Fact]
+        public void EmailSubmitMailsTheFormToTheSmtpServer()
+        {
+            TestHost.InAspNet(() =>
+            {
+                string subject = "Form " + Guid.NewGuid();
+                string messages = Submit("<xsf:submit><xsf:emailAdapter name='mail' submitAllowed='yes'><xsf:to value='clerk@bravoro.test'/><xsf:subject value='" + subject + "'/></xsf:emailAdapter></xsf:submit>");
+                string mail = Directory.GetFiles(Servers.Mail).Select(File.ReadAllText).SingleOrDefault(m => m.Contains(subject));
+                Assert.True(mail != null, messages);
+                Assert.Contains("To: clerk@bravoro.test", mail);
+                Assert.Contains("filename=\"basic.xml\"", mail);
             });
         }
     }

@@ -8,13 +8,13 @@ namespace BravoRo.Tests
 {
     /// <summary>
     /// The servers the data connections reach, on 127.0.0.1, from Debian's packages (.ci/run installs them):
-    /// PostgreSQL through unixODBC, nginx (files, WebDAV PUT, basic auth) in front of fastcgi-mono-server4
+    /// PostgreSQL through unixODBC, nginx (files, WebDAV, basic auth) in front of fastcgi-mono-server4
     /// (tests/BravoRo.Tests/WebServices and the SharePoint stand-ins in stubs/SharePointWebServices), and an
     /// aiosmtpd SMTP sink that keeps each mail in a maildir. Start() starts what is not running yet.
     /// </summary>
     static class Servers
     {
-        public const int Http = 8107, FastCgi = 9107, Postgres = 5437, Smtp = 2507;
+        public const int Http = 8107, FastCgi = 9107, Postgres = 5437, Smtp = 25; // System.Web.Mail reaches port 25 only
         public static readonly string Url = "http://127.0.0.1:" + Http + "/";
         public static readonly string Odbc = "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=" + Postgres + ";Database=postgres;Uid=postgres;Pwd=x;";
         public static readonly string Run = Path.Combine(Path.GetTempPath(), "bravoro-servers");
@@ -24,6 +24,7 @@ namespace BravoRo.Tests
         public static void Start()
         {
             Directory.CreateDirectory(Www);
+            Exec("chmod", "777 " + Www); // nginx's workers PUT into it
             File.WriteAllText(Path.Combine(Www, "rows.xml"), "<rows><row name=\"Ann\"/><row name=\"Bob\"/></rows>");
             if (!Listening(Postgres))
             {
@@ -54,7 +55,8 @@ namespace BravoRo.Tests
                 for (int i = 0; i < 100 && !Listening(port); i++) Thread.Sleep(100);
         }
 
-        const string NginxConf = @"worker_processes 1;
+        const string NginxConf = @"load_module /usr/lib/nginx/modules/ngx_http_dav_ext_module.so;
+worker_processes 1;
 pid RUN/nginx.pid;
 events { worker_connections 64; }
 http {
@@ -66,8 +68,8 @@ http {
 	scgi_temp_path RUN/scgi;
 	server {
 		listen 127.0.0.1:HTTP;
-		location /files/ { alias RUN/www/; dav_methods PUT; create_full_put_path on; }
-		location /secure/ { alias RUN/www/; dav_methods PUT; auth_basic bravoro; auth_basic_user_file RUN/htpasswd; }
+		location /files/ { alias RUN/www/; dav_methods PUT; dav_ext_methods PROPFIND; create_full_put_path on; }
+		location /secure/ { alias RUN/www/; dav_methods PUT; dav_ext_methods PROPFIND; auth_basic bravoro; auth_basic_user_file RUN/htpasswd; }
 		location / {
 			fastcgi_pass 127.0.0.1:FASTCGI;
 			include /etc/nginx/fastcgi_params;

@@ -21,7 +21,9 @@ namespace BravoRo.Tests
         public void Run(Action body, string root)
         {
             TestHost.Root = root;
-            body();
+            // xunit's assertion exceptions cannot cross to the test's AppDomain: their message does
+            try { body(); }
+            catch (Exception e) when (!e.GetType().IsSerializable) { throw new Exception(e.GetType().Name + ": " + e.Message); }
         }
     }
 
@@ -76,7 +78,7 @@ namespace BravoRo.Tests
                 Process.Start("ln", "-s .. \"" + Path.Combine(app, "bin") + "\"").WaitForExit();
             }
             File.WriteAllText(Path.Combine(app, "Web.config"), WebConfig.Replace("URL", Servers.Url).Replace("ODBC", Servers.Odbc)
-                .Replace("SMTP", "127.0.0.1:" + Servers.Smtp).Replace("TEMP", Path.GetTempPath()));
+                .Replace("SMTP", "127.0.0.1").Replace("TEMP", Path.GetTempPath()));
             var host = (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", app);
             try { host.Run(body, Root); }
             finally { AppDomain.Unload(host.Domain); }
@@ -115,13 +117,13 @@ namespace BravoRo.Tests
             return context;
         }
 
-        /// <summary>The page's post-back after form: its hidden inputs with the command (and extra "&amp;name=value"s), in the same session.</summary>
+        /// <summary>The page's post-back after form: its hidden inputs with the command and extra "&amp;name=value"s (which replace inputs of that name), in the same session.</summary>
         public static HttpContext PostBack(ObtaLioForm form, string command, string extra = "")
         {
             var session = SessionStateUtility.GetHttpSessionStateFromContext(HttpContext.Current);
             var query = new StringBuilder("xdoc_param_command=" + command + extra);
             foreach (Match m in Regex.Matches(form.Xhtml, "name=\"([^\"]*)\" value=\"([^\"]*)\""))
-                if (m.Groups[1].Value != "xdoc_param_command")
+                if (m.Groups[1].Value != "xdoc_param_command" && !extra.Contains("&" + HttpUtility.UrlEncode(m.Groups[1].Value) + "="))
                     query.Append("&" + HttpUtility.UrlEncode(m.Groups[1].Value) + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value)));
             HttpContext context = Context(query.ToString());
             SessionStateUtility.RemoveHttpSessionStateFromContext(context);

@@ -130,14 +130,14 @@ namespace BravoRo.Service.Worker
 		}
 		private static FileInfo getAttachFileInfo(string folder, string fileName, string extension)
 		{
-			String tmpFolder = folder + "\\" + System.Guid.NewGuid();
+			String tmpFolder = Path.Combine(folder, System.Guid.NewGuid().ToString());
 			System.IO.Directory.CreateDirectory(tmpFolder);
 			fileName = Path.GetFileName(fileName.Replace("/", "\\"));
 			FileInfo target = null;
 			if (fileName.ToLower().EndsWith(extension))
-				target = new FileInfo(tmpFolder + "\\" + fileName);
+				target = new FileInfo(Path.Combine(tmpFolder, fileName));
 			else
-				target= new FileInfo(tmpFolder + "\\" + fileName + extension);
+				target= new FileInfo(Path.Combine(tmpFolder, fileName + extension));
 			return target;
 		}
 		public static string getXSNName(string uri)
