@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Data.Odbc;
+using System.Text.RegularExpressions;
 using System.Xml;
 using BravoRo.Service;
 using Xunit;
@@ -191,6 +193,27 @@ namespace BravoRo.Tests
                 Assert.True(mail != null, messages);
                 Assert.Contains("To: clerk@bravoro.test", mail);
                 Assert.Contains("filename=\"basic.xml\"", mail);
+            });
+        }
+
+        [Fact]
+        public void AdoSubmitUpdatesTheQueriedRowInTheTable()
+        {
+            TestHost.InAspNet(() =>
+            {
+                Servers.Start();
+                ObtaLioService.Register(TestHost.Context(), QueryXsn("<xsf:query>" + Ado + "</xsf:query><xsf:submit><xsf:useQueryAdapter/></xsf:submit>", "<q:people name='Bob'/>"));
+                ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "query.xsn");
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Query"));
+                // the record's name field, after the query field of the same value
+                string field = Regex.Matches(form.Xhtml, "name=\"([^\"]*@name)\" value=\"Bob\"").Cast<Match>().Last().Groups[1].Value;
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit", "&" + System.Web.HttpUtility.UrlEncode(field) + "=Bobby"));
+                Assert.False(form.Error, form.Message);
+                using (var db = new OdbcConnection(Servers.Odbc))
+                {
+                    db.Open();
+                    Assert.Equal("Bobby", new OdbcCommand("select name from people where id = 2", db).ExecuteScalar());
+                }
             });
         }
     }
