@@ -144,7 +144,11 @@ namespace BravoRo.Tests
             Servers.Start();
             ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", new[] { "manifest.xsf", Manifest(connections) }.Concat(more).ToArray()));
             ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
-            form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit"));
+            return Messages(ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit")));
+        }
+
+        static string Messages(ObtaLioForm form)
+        {
             return string.Join(" ", form.InnerForm.ModalMessageList.Cast<object>());
         }
 
@@ -214,6 +218,51 @@ namespace BravoRo.Tests
                     db.Open();
                     Assert.Equal("Bobby", new OdbcCommand("select name from people where id = 2", db).ExecuteScalar());
                 }
+            });
+        }
+
+        [Fact]
+        public void SubmitRuleSetAssignsAndSubmitsThroughANamedAdapter()
+        {
+            TestHost.InAspNet(() =>
+            {
+                string file = Guid.NewGuid() + ".xml";
+                Submit("<xsf:dataAdapters><xsf:davAdapter name='dav' submitAllowed='yes'><xsf:folderURL value='" + Servers.Url + "files/forms'/><xsf:fileName value='" + file + "'/></xsf:davAdapter></xsf:dataAdapters>"
+                    + "<xsf:submit><xsf:ruleSetAction ruleSet='onSubmit'/></xsf:submit><xsf:ruleSets><xsf:ruleSet name='onSubmit'><xsf:rule caption='save'>"
+                    + "<xsf:assignmentAction targetField='/my:myFields/my:field1' expression='&quot;ruled&quot;'/><xsf:submitAction adapter='dav'/></xsf:rule></xsf:ruleSet></xsf:ruleSets>");
+                Assert.Contains("<my:field1>ruled</my:field1>", File.ReadAllText(Path.Combine(Servers.Www, "forms", file)));
+            });
+        }
+
+        [Fact]
+        public void SubmitAnswersA401WithThePostedLogin()
+        {
+            TestHost.InAspNet(() =>
+            {
+                string file = Guid.NewGuid() + ".xml";
+                Servers.Start();
+                ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", "manifest.xsf", Manifest("<xsf:submit><xsf:davAdapter name='dav' submitAllowed='yes'><xsf:folderURL value='" + Servers.Url + "secure/forms'/><xsf:fileName value='" + file + "'/></xsf:davAdapter></xsf:submit>")));
+                ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit"));
+                Assert.Contains("(401) Unauthorized", Messages(form));
+                // the login dialog posts the connection's login and rebuilds the form with the command again
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Rebuild", "&xdoc_param_rebuild_command=Submit&xdoc_param_unauth_name0=dav&xdoc_param_unauth_auth0=Basic"
+                    + "&xdoc_param_unauth_realm0=bravoro&xdoc_param_unauth_username0=tester&xdoc_param_unauth_password0=secret"));
+                Assert.Contains("<my:field1>hello</my:field1>", File.ReadAllText(Path.Combine(Servers.Www, "forms", file)));
+            });
+        }
+
+        [Fact]
+        public void UnreachableServersGiveTheLoadAndSubmitMessages()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", "manifest.xsf", Manifest("<xsf:dataObjects>" + DataObject("rows", "<xsf:xmlFileAdapter fileUrl='http://127.0.0.1:1/rows.xml'/>")
+                    + "</xsf:dataObjects><xsf:submit><xsf:useHttpHandler href='http://127.0.0.1:1/Store.ashx' method='POST'/></xsf:submit>")));
+                ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
+                Assert.Contains("Error to load rows:", Messages(form));
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit"));
+                Assert.Contains("Error to sumbit to Web Server:", Messages(form));
             });
         }
     }
