@@ -236,6 +236,23 @@ namespace BravoRo.Tests
         }
 
         [Fact]
+        public void SubmitRunsTheRuleSetBeforeOnSubmitRequest()
+        {
+            TestHost.InAspNet(() =>
+            {
+                Servers.Start();
+                ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", "manifest.xsf", Manifest("<xsf:scripts language='jscript'><xsf:script src='script.js'/></xsf:scripts>"
+                    + "<xsf:submit><xsf:ruleSetAction ruleSet='onSubmit'/><xsf:useScriptHandler/></xsf:submit><xsf:ruleSets><xsf:ruleSet name='onSubmit'><xsf:rule caption='mark'>"
+                    + "<xsf:assignmentAction targetField='/my:myFields/my:field1' expression='&quot;ruled&quot;'/></xsf:rule></xsf:ruleSet></xsf:ruleSets>"),
+                    "script.js", "function XDocument::OnSubmitRequest(eventObj) {\n XDocument.DOM.selectSingleNode('/my:myFields/my:field2').text = XDocument.DOM.selectSingleNode('/my:myFields/my:field1').text == 'ruled' ? '7' : '0';\n eventObj.ReturnStatus = true;\n}\n"));
+                ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit"));
+                Assert.Contains("<my:field2>7</my:field2>", form.Xml);
+                Assert.Contains("The form was submitted successfully.", Messages(form));
+            });
+        }
+
+        [Fact]
         public void SubmitAnswersA401WithThePostedLogin()
         {
             TestHost.InAspNet(() =>
