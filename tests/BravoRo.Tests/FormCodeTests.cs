@@ -115,16 +115,17 @@ namespace BravoRo.Tests
         [Fact]
         public void FormCodeMailsTheView()
         {
-            using (SmtpSink.Start())
-                TestHost.InAspNet(() =>
-                {
-                    ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "CTRL7_5"));
-                    string[] mails = Directory.GetFiles(Path.Combine(SmtpSink.Folder, "new"));
-                    Assert.Single(mails);
-                    string mail = File.ReadAllText(mails[0]).Replace("=\r\n", "").Replace("=\n", "");
-                    Assert.Contains("Subject: The form", mail);
-                    Assert.Contains("Field one:", mail);
-                }, "SmtpServer", "127.0.0.1", "MailFrom", "obtalio@localhost", "TempFolder", Path.GetTempPath());
+            Servers.Start();
+            TestHost.InAspNet(() =>
+            {
+                foreach (string old in Directory.GetFiles(Servers.Mail)) File.Delete(old);
+                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "CTRL7_5"));
+                string[] mails = Directory.GetFiles(Servers.Mail);
+                Assert.Single(mails);
+                string mail = File.ReadAllText(mails[0]).Replace("=\r\n", "").Replace("=\n", "");
+                Assert.Contains("Subject: The form", mail);
+                Assert.Contains("Field one:", mail);
+            });
         }
 
         /// <summary>The file a printable version opens: the path of its window.open, in the application's folder.</summary>

@@ -3,11 +3,14 @@ using System.Collections.Specialized;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
 using System.Xml;
 using Microsoft.CSharp;
+using BravoRo.Service;
 using Xunit;
 
 // the registry is static per AppDomain and the licence allows one XSN: the tests run one at a time
@@ -81,8 +84,8 @@ namespace BravoRo.Tests
         /// </summary>
         public static void InAspNet(Action body, params string[] settings)
         {
-            // the application's root holds bin/, a link to the test's output folder, and a Web.config with the settings
-            // (BravoRo.Service.name, value, …) and the SMTP port, that of the test's SMTP sink
+            // the application's root holds bin/, a link to the test's output folder, and a Web.config pointing the
+            // connections at the servers on this machine, with the test's settings (BravoRo.Service.name, value, …)
             string app = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "aspnet");
             if (!Directory.Exists(app))
             {
@@ -92,12 +95,37 @@ namespace BravoRo.Tests
             string adds = "";
             for (int i = 0; i < settings.Length; i += 2)
                 adds += "<add key='BravoRo.Service." + settings[i] + "' value='" + settings[i + 1] + "'/>";
-            File.WriteAllText(Path.Combine(app, "Web.config"), "<configuration><appSettings>" + adds + "</appSettings><system.net><mailSettings>"
-                + "<smtp><network host='127.0.0.1' port='" + SmtpSink.Port + "'/></smtp></mailSettings></system.net></configuration>");
+            File.WriteAllText(Path.Combine(app, "Web.config"), WebConfig.Replace("URL", Servers.Url).Replace("ODBC", Servers.Odbc)
+                .Replace("SMTP", "127.0.0.1").Replace("TEMP", Path.GetTempPath()).Replace("<!--SETTINGS-->", adds));
             var host = (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", app);
             try { host.Run(body, Root); }
             finally { AppDomain.Unload(host.Domain); }
         }
+
+        // the settings that point the data connections at the servers on this machine
+        const string WebConfig = @"<?xml version=""1.0""?>
+<configuration>
+  <configSections>
+    <sectionGroup name=""applicationSettings"" type=""System.Configuration.ApplicationSettingsGroup, System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"">
+      <section name=""BravoRo.Properties.Settings"" type=""System.Configuration.ClientSettingsSection, System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089""/>
+    </sectionGroup>
+  </configSections>
+  <appSettings>
+    <add key=""BravoRo.Service.GlobalConnectionString"" value=""ODBC""/>
+    <add key=""BravoRo.Service.SmtpServer"" value=""SMTP""/>
+    <add key=""BravoRo.Service.MailFrom"" value=""forms@bravoro.test""/>
+    <add key=""BravoRo.Service.TempFolder"" value=""TEMP""/>
+    <add key=""BravoRo.ItemPicker.DataProviderAssembly"" value=""BravoRo.Tests""/>
+    <!--SETTINGS-->
+  </appSettings>
+  <applicationSettings>
+    <BravoRo.Properties.Settings>
+      <setting name=""BravoRo_Service_SharePointLists_Lists"" serializeAs=""String""><value>URL_vti_bin/Lists.asmx</value></setting>
+      <setting name=""BravoRo_Service_SharePointPeople_People"" serializeAs=""String""><value>URL_vti_bin/People.asmx</value></setting>
+    </BravoRo.Properties.Settings>
+  </applicationSettings>
+  <system.net><mailSettings><smtp><network host=""127.0.0.1"" port=""25""/></smtp></mailSettings></system.net>
+</configuration>";
 
         /// <summary>What a page posts back: the named inputs of the form's XHTML, with the given names set to new values.</summary>
         public static string PostBack(string xhtml, params string[] nameAndValue)
@@ -131,32 +159,19 @@ namespace BravoRo.Tests
             HttpContext.Current = context;
             return context;
         }
-    }
 
-    /// <summary>An SMTP server on 127.0.0.1 (Debian's python3-aiosmtpd) that delivers into the Maildir Folder.</summary>
-    static class SmtpSink
-    {
-        public const int Port = 2525;
-        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "obtalio-mail");
-
-        /// <summary>Starts the server with an empty Maildir; disposing stops it.</summary>
-        public static IDisposable Start()
+        /// <summary>The page's post-back after form: its hidden inputs with the command and extra "&amp;name=value"s (which replace inputs of that name), in the same session.</summary>
+        public static HttpContext PostBack(ObtaLioForm form, string command, string extra = "")
         {
-            if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
-            var server = Process.Start(new ProcessStartInfo("/usr/bin/python3",
-                "-m aiosmtpd -n -l 127.0.0.1:" + Port + " -c aiosmtpd.handlers.Mailbox " + Folder) { UseShellExecute = false });
-            for (int i = 0; i < 100; i++, System.Threading.Thread.Sleep(100))
-                try { new System.Net.Sockets.TcpClient("127.0.0.1", Port).Close(); return new Stopper(server); }
-                catch (System.Net.Sockets.SocketException) { }
-            server.Kill();
-            throw new InvalidOperationException("the SMTP sink (python3-aiosmtpd) did not start");
-        }
-
-        class Stopper : IDisposable
-        {
-            readonly Process server;
-            public Stopper(Process server) { this.server = server; }
-            public void Dispose() { server.Kill(); server.WaitForExit(); }
+            var session = SessionStateUtility.GetHttpSessionStateFromContext(HttpContext.Current);
+            var query = new StringBuilder("xdoc_param_command=" + command + extra);
+            foreach (Match m in Regex.Matches(form.Xhtml, "name=\"([^\"]*)\" value=\"([^\"]*)\""))
+                if (m.Groups[1].Value != "xdoc_param_command" && !extra.Contains("&" + HttpUtility.UrlEncode(m.Groups[1].Value) + "="))
+                    query.Append("&" + HttpUtility.UrlEncode(m.Groups[1].Value) + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value)));
+            HttpContext context = Context(query.ToString());
+            SessionStateUtility.RemoveHttpSessionStateFromContext(context);
+            SessionStateUtility.AddHttpSessionStateToContext(context, session);
+            return context;
         }
     }
 }
