@@ -42,9 +42,9 @@ namespace BravoRo.Tests
             return ObtaLioService.UpdateForm(TestHost.Post(Fields(form, changes)));
         }
 
-        static ObtaLioForm Open()
+        static ObtaLioForm Open(params string[] fileAndText)
         {
-            ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("postback"));
+            ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("postback", fileAndText));
             ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "postback.xsn");
             Assert.False(form.Error, form.Message);
             return form;
@@ -54,6 +54,19 @@ namespace BravoRo.Tests
         {
             return Post(form, "xdoc_param_command", "XmlToEdit", "xdoc_param_xml_to_edit_name", name,
                 "xdoc_param_xml_to_edit_action", action, "xdoc_param_context_id_array", contextIds);
+        }
+
+        [Fact]
+        public void BuildRunsTheLoadRulesAndCalculations()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = Open();
+                Assert.Contains("<my:status>open</my:status><my:quantity>2</my:quantity><my:price>1.5</my:price><my:total>3</my:total>", form.Xml);
+                Assert.Contains("<my:itemsTotal>7</my:itemsTotal>", form.Xml);
+                Assert.Contains("value=\"open\"", form.Xhtml);
+                Assert.True(form.Valid);
+            });
         }
 
         [Fact]
@@ -67,6 +80,22 @@ namespace BravoRo.Tests
                 form = Post(form, "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_2_my:quantity", "xdoc_doc_0_2_my:quantity", "4");
                 Assert.Contains("<my:total>6</my:total>", form.Xml);
                 Assert.Contains(">6</span>", form.Xhtml);
+            });
+        }
+
+        [Fact]
+        public void RulesOfARowOrOfAButtonInARowActOnThatRow()
+        {
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = Open();
+                ObtaLioForm changed = Post(form, "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_6_1_1_my:amount", "xdoc_doc_0_6_1_1_my:amount", "2000");
+                Assert.Contains("<my:item><my:desc>pen</my:desc><my:amount>3</my:amount></my:item><my:item><my:desc>ink (large)</my:desc><my:amount>2000</my:amount>", changed.Xml);
+                Assert.Contains("<my:itemsTotal>2003</my:itemsTotal>", changed.Xml);
+                Assert.Contains("alert( 'Large amount: 2000' );", changed.Xhtml);
+                form = Post(XmlToEdit(form, "contact_3", "xCollection::insert", "_0_8_my:contacts"), "xdoc_param_command", "Button",
+                    "xdoc_param_button", "CTRL23_5", "xdoc_param_button_source", "_0_8_0_my:contact");
+                Assert.Contains("<my:contact><my:name>Ann Jr.</my:name></my:contact><my:contact><my:name>new contact</my:name></my:contact>", form.Xml);
             });
         }
 
@@ -112,7 +141,8 @@ namespace BravoRo.Tests
             TestHost.InAspNet(() =>
             {
                 ObtaLioForm form = XmlToEdit(Open(), "contact_3", "xCollection::insert", "_0_8_my:contacts");
-                Assert.Contains("<my:contact><my:name>Ann</my:name></my:contact><my:contact><my:name /></my:contact>", form.Xml);
+                // the contact's rule names the new one
+                Assert.Contains("<my:contact><my:name>Ann</my:name></my:contact><my:contact><my:name>new contact</my:name></my:contact>", form.Xml);
                 Assert.Contains("id=\"_0_8_1_my:contact\"", form.Xhtml);
             });
         }
@@ -175,6 +205,19 @@ namespace BravoRo.Tests
                 ObtaLioForm form = Post(Open(), "xdoc_param_command", "Rebuild", "xdoc_param_rebuild_command", "Refresh",
                     "xdoc_param_update_id", "_0_0_my:employee", "xdoc_doc_0_0_my:employee", "boss");
                 Assert.Contains("<my:status>approved</my:status>", form.Xml);
+            });
+        }
+
+        [Fact]
+        public void NewStartsAnEmptyRecordOfADatabaseForm()
+        {
+            TestHost.InAspNet(() =>
+            {
+                string manifest = File.ReadAllText(Path.Combine(TestHost.Root, "tests", "BravoRo.Tests", "Data", "postback", "manifest.xsf")).Replace("\t<xsf:customValidation>",
+                    "\t<xsf:query><xsf:adoAdapter connectionString=\"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=orders.mdb\" commandText=\"select [id],[employee] from [orders] as [orders]\" name=\"Main connection\" queryAllowed=\"yes\"></xsf:adoAdapter></xsf:query>\n\t<xsf:customValidation>");
+                ObtaLioForm form = Post(Open("manifest.xsf", manifest), "xdoc_param_command", "New", "xdoc_doc_0_0_my:employee", "Eve");
+                Assert.Contains("<my:employee></my:employee><my:status></my:status><my:quantity>2</my:quantity>", form.Xml);
+                Assert.DoesNotContain("Eve", form.Xhtml);
             });
         }
 

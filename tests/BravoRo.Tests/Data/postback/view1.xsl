@@ -138,6 +138,7 @@
 			<div>Name: <span class="xdTextBox" hideFocus="1" title="" xd:CtrlId="CTRL14" xd:xctname="PlainText" tabIndex="0" xd:binding="my:name" style="WIDTH: 130px">
 					<xsl:value-of select="my:name"/>
 				</span>
+				<input class="langFont" title="" style="WIDTH: 40px" type="button" value="Jr." xd:CtrlId="CTRL23_5" xd:xctname="Button" tabIndex="0"/>
 			</div>
 		</div>
 	</xsl:template>
