@@ -116,6 +116,7 @@ namespace BravoRo.Tests
     <add key=""BravoRo.Service.MailFrom"" value=""forms@bravoro.test""/>
     <add key=""BravoRo.Service.TempFolder"" value=""TEMP""/>
     <add key=""BravoRo.ItemPicker.DataProviderAssembly"" value=""BravoRo.Tests""/>
+    <add key=""BravoRo.Service.InlineFilePath"" value=""/InlineFiles""/>
     <!--SETTINGS-->
   </appSettings>
   <applicationSettings>
@@ -151,7 +152,28 @@ namespace BravoRo.Tests
         /// <summary>A request's HttpContext with a session, as ASP.NET hands one to a page; query carries the posted parameters.</summary>
         public static HttpContext Context(string query = "", string page = "xdoc.aspx", TextWriter output = null)
         {
-            var context = new HttpContext(new SimpleWorkerRequest(page, query, output ?? new StringWriter()));
+            return WithSession(new HttpContext(new SimpleWorkerRequest(page, query, output ?? new StringWriter())));
+        }
+
+        /// <summary>A multipart POST of the fields (name, value, …) and, if a file name is given, of a file in the field "UploadFile".</summary>
+        public static HttpContext Post(string[] fields, string fileName = null, byte[] file = null)
+        {
+            var body = new MemoryStream();
+            Action<string> write = text => { byte[] b = System.Text.Encoding.UTF8.GetBytes(text); body.Write(b, 0, b.Length); };
+            for (int i = 0; i < fields.Length; i += 2)
+                write("--B\r\nContent-Disposition: form-data; name=\"" + fields[i] + "\"\r\n\r\n" + fields[i + 1] + "\r\n");
+            if (fileName != null)
+            {
+                write("--B\r\nContent-Disposition: form-data; name=\"UploadFile\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+                body.Write(file, 0, file.Length);
+                write("\r\n");
+            }
+            write("--B--\r\n");
+            return WithSession(new HttpContext(new PostRequest(body.ToArray())));
+        }
+
+        static HttpContext WithSession(HttpContext context)
+        {
             if (session == null)
                 session = new HttpSessionStateContainer(Guid.NewGuid().ToString(), new SessionStateItemCollection(), new HttpStaticObjectsCollection(),
                     20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
@@ -172,6 +194,22 @@ namespace BravoRo.Tests
             SessionStateUtility.RemoveHttpSessionStateFromContext(context);
             SessionStateUtility.AddHttpSessionStateToContext(context, session);
             return context;
+        }
+
+        class PostRequest : SimpleWorkerRequest
+        {
+            readonly byte[] body;
+            public PostRequest(byte[] body) : base("xdoc.aspx", "", new StringWriter()) { this.body = body; }
+            public override string GetHttpVerbName() { return "POST"; }
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (index == HeaderContentType) return "multipart/form-data; boundary=B";
+                if (index == HeaderContentLength) return body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+            public override byte[] GetPreloadedEntityBody() { return body; }
+            public override int GetPreloadedEntityBodyLength() { return body.Length; }
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
         }
     }
 }
