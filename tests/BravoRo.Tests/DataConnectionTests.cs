@@ -117,7 +117,7 @@ namespace BravoRo.Tests
                 Servers.Start();
                 ObtaLioService.Register(TestHost.Context(), QueryXsn("<xsf:query>" + Ado + "</xsf:query>", "<q:people name='Bob'/>"));
                 ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "query.xsn");
-                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Query"));
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "Query"));
                 Assert.False(form.Error, form.Message);
                 Assert.Contains("<div class=\"row\">Bob</div>", form.Xhtml);
                 Assert.DoesNotContain("Ann", form.Xhtml);
@@ -133,7 +133,7 @@ namespace BravoRo.Tests
                 ObtaLioService.Register(TestHost.Context(), QueryXsn("<xsf:query><xsf:webServiceAdapter name='find' wsdlUrl='" + Servers.Url + "Data.asmx?WSDL' queryAllowed='yes'><xsf:operation name='Find' soapAction='http://bravoro.test/Find' serviceUrl='" + Servers.Url + "Data.asmx'/></xsf:webServiceAdapter></xsf:query>",
                     "<tns:Find><tns:name>Bob</tns:name></tns:Find>"));
                 ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "query.xsn");
-                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Query"));
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "Query"));
                 Assert.False(form.Error, form.Message);
                 Assert.Contains("<div class=\"found\">Bob found</div>", form.Xhtml);
             });
@@ -145,7 +145,7 @@ namespace BravoRo.Tests
             Servers.Start();
             ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", new[] { "manifest.xsf", Manifest(connections) }.Concat(more).ToArray()));
             ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
-            return Messages(ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit")));
+            return Messages(ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "Submit")));
         }
 
         static string Messages(ObtaLioForm form)
@@ -209,10 +209,10 @@ namespace BravoRo.Tests
                 Servers.Start();
                 ObtaLioService.Register(TestHost.Context(), QueryXsn("<xsf:query>" + Ado + "</xsf:query><xsf:submit><xsf:useQueryAdapter/></xsf:submit>", "<q:people name='Bob'/>"));
                 ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "query.xsn");
-                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Query"));
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "Query"));
                 // the record's name field, after the query field of the same value
                 string field = Regex.Matches(form.Xhtml, "name=\"([^\"]*@name)\" value=\"Bob\"").Cast<Match>().Last().Groups[1].Value;
-                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit", "&" + System.Web.HttpUtility.UrlEncode(field) + "=Bobby"));
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "Submit", field, "Bobby"));
                 Assert.False(form.Error, form.Message);
                 using (var db = new OdbcConnection(Servers.Odbc))
                 {
@@ -246,7 +246,7 @@ namespace BravoRo.Tests
                     + "<xsf:assignmentAction targetField='/my:myFields/my:field1' expression='&quot;ruled&quot;'/></xsf:rule></xsf:ruleSet></xsf:ruleSets>"),
                     "script.js", "function XDocument::OnSubmitRequest(eventObj) {\n XDocument.DOM.selectSingleNode('/my:myFields/my:field2').text = XDocument.DOM.selectSingleNode('/my:myFields/my:field1').text == 'ruled' ? '7' : '0';\n eventObj.ReturnStatus = true;\n}\n"));
                 ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
-                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit"));
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "Submit"));
                 Assert.Contains("<my:field2>7</my:field2>", form.Xml);
                 Assert.Contains("The form was submitted successfully.", Messages(form));
             });
@@ -261,11 +261,11 @@ namespace BravoRo.Tests
                 Servers.Start();
                 ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", "manifest.xsf", Manifest("<xsf:submit><xsf:davAdapter name='dav' submitAllowed='yes'><xsf:folderURL value='" + Servers.Url + "secure/forms'/><xsf:fileName value='" + file + "'/></xsf:davAdapter></xsf:submit>")));
                 ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
-                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit"));
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "Submit"));
                 Assert.Contains("(401) Unauthorized", Messages(form));
                 // the login dialog posts the connection's login and rebuilds the form with the command again
-                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Rebuild", "&xdoc_param_rebuild_command=Submit&xdoc_param_unauth_name0=dav&xdoc_param_unauth_auth0=Basic"
-                    + "&xdoc_param_unauth_realm0=bravoro&xdoc_param_unauth_username0=tester&xdoc_param_unauth_password0=secret"));
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "Rebuild", "xdoc_param_rebuild_command", "Submit", "xdoc_param_unauth_name0", "dav",
+                    "xdoc_param_unauth_auth0", "Basic", "xdoc_param_unauth_realm0", "bravoro", "xdoc_param_unauth_username0", "tester", "xdoc_param_unauth_password0", "secret"));
                 Assert.Contains("<my:field1>hello</my:field1>", File.ReadAllText(Path.Combine(Servers.Www, "forms", file)));
             });
         }
@@ -279,18 +279,18 @@ namespace BravoRo.Tests
                     + "</xsf:dataObjects><xsf:submit><xsf:useHttpHandler href='http://127.0.0.1:1/Store.ashx' method='POST'/></xsf:submit>")));
                 ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
                 Assert.Contains("Error to load rows:", Messages(form));
-                form = ObtaLioService.UpdateForm(TestHost.PostBack(form, "Submit"));
+                form = ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "Submit"));
                 Assert.Contains("Error to sumbit to Web Server:", Messages(form));
             });
         }
 
         /// <summary>Data/basic with a picker object in its view, built; the search post-back's answer.</summary>
-        static string PickerSearch(string pickerObject, string search)
+        static string PickerSearch(string pickerObject, params string[] search)
         {
             Servers.Start();
             ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", "view1.xsl", Put("basic", "view1.xsl", "<div>Field one:", pickerObject + "<div>Field one:")));
             ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
-            return ObtaLioService.UpdateForm(TestHost.PostBack(form, search)).Xhtml;
+            return ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, search)).Xhtml;
         }
 
         [Fact]
@@ -299,7 +299,7 @@ namespace BravoRo.Tests
             TestHost.InAspNet(() =>
             {
                 string answer = PickerSearch("<object classid='clsid:61e40d31-993d-4777-8fa0-19ca59b6d0bb' xd:server='" + Servers.Url + "' xd:SearchPeopleOnly='true'/>",
-                    "SearchPrincipals&xdoc_param_png_id=0&xdoc_param_png_search_text=ann");
+                    "xdoc_param_command", "SearchPrincipals", "xdoc_param_png_id", "0", "xdoc_param_png_search_text", "ann");
                 Assert.Contains("DisplayName: 'Ann Smith', AccountName: 'BRAVORO\\\\ann'", answer);
                 Assert.DoesNotContain("Bob", answer);
             });
@@ -311,7 +311,7 @@ namespace BravoRo.Tests
             TestHost.InAspNet(() =>
             {
                 string answer = PickerSearch("<object classid='clsid:ad74fc20-e09f-4e47-8a87-1da49930867a'><param NAME='EntityName' VALUE='people'/><param NAME='MaxResults' VALUE='5'/></object>",
-                    "SearchEXIItems&xdoc_param_exi_id=0&xdoc_param_exi_search_text=B");
+                    "xdoc_param_command", "SearchEXIItems", "xdoc_param_exi_id", "0", "xdoc_param_exi_search_text", "B");
                 Assert.Contains("var ObtaLio_EXIItems = {'Rows':[{'Fields':['Bob'], 'EIR':'2'}]};", answer);
             });
         }

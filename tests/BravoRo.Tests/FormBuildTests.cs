@@ -68,7 +68,7 @@ namespace BravoRo.Tests
             {
                 ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic"));
                 ObtaLioForm built = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
-                ObtaLioForm form = ObtaLioService.ReloadForm(TestHost.Context(TestHost.PostBack(built.Xhtml, "xdoc_doc_0_0_my:field1", "typed")));
+                ObtaLioForm form = ObtaLioService.ReloadForm(TestHost.PostBack(built.Xhtml, "xdoc_doc_0_0_my:field1", "typed"));
                 Assert.False(form.Error, form.Message);
                 Assert.Contains("<my:field1>typed</my:field1>", form.Xml);
                 Assert.Contains("<my:field2>2</my:field2>", form.Xml);
@@ -81,14 +81,14 @@ namespace BravoRo.Tests
             TestHost.InAspNet(() =>
             {
                 ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic"));
-                string page = TestHost.PostBack(ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn").Xhtml);
-                Assert.False(ObtaLioService.IsFormSessionDataLost(TestHost.Context(page)));
-                ObtaLioService.ClearFormCache(TestHost.Context(page));
-                Assert.True(ObtaLioService.IsFormSessionDataLost(TestHost.Context(page)));
+                string page = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn").Xhtml;
+                Assert.False(ObtaLioService.IsFormSessionDataLost(TestHost.PostBack(page)));
+                ObtaLioService.ClearFormCache(TestHost.PostBack(page));
+                Assert.True(ObtaLioService.IsFormSessionDataLost(TestHost.PostBack(page)));
 
-                page = TestHost.PostBack(ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn").Xhtml);
+                page = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn").Xhtml;
                 ObtaLioService.ClearUserCache(TestHost.Context());
-                Assert.True(ObtaLioService.IsFormSessionDataLost(TestHost.Context(page)));
+                Assert.True(ObtaLioService.IsFormSessionDataLost(TestHost.PostBack(page)));
             });
         }
 

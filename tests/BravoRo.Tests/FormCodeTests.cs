@@ -12,26 +12,6 @@ namespace BravoRo.Tests
     /// <summary>Form code in the XSN: managed (FormCode.dll, built from FormCode.cs) and JScript (script.js); each handler logs to my:log.</summary>
     public class FormCodeTests
     {
-        /// <summary>
-        /// Posts back what the page of the form would: every input of its form div, with the given fields (name, value, …) set.
-        /// </summary>
-        static HttpContext Page(ObtaLioForm form, params string[] changes)
-        {
-            Assert.False(form.Error, form.Message);
-            string[] parts = form.Xhtml.Split(new[] { "----$ObtaLio_Separator$----" }, StringSplitOptions.None);
-            var page = new XmlDocument();
-            page.LoadXml(parts.Length > 1 ? "<div id='xdoc_form'>" + parts[1] + "</div>" : form.Xhtml);
-            var fields = new Dictionary<string, string>();
-            foreach (XmlElement input in page.SelectNodes("//div[@id='xdoc_form']/*[@name]"))
-                fields[input.GetAttribute("name")] = input.Name == "textarea" ? input.InnerText : input.GetAttribute("value");
-            for (int i = 0; i < changes.Length; i += 2)
-                fields[changes[i]] = changes[i + 1];
-            var query = new List<string>();
-            foreach (var field in fields)
-                query.Add(HttpUtility.UrlEncode(field.Key) + "=" + HttpUtility.UrlEncode(field.Value));
-            return TestHost.Context(string.Join("&", query));
-        }
-
         static ObtaLioForm Build()
         {
             ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("formcode"));
@@ -52,7 +32,7 @@ namespace BravoRo.Tests
         {
             TestHost.InAspNet(() =>
             {
-                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_0_my:field1", "xdoc_doc_0_0_my:field1", "bye"));
+                ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_0_my:field1", "xdoc_doc_0_0_my:field1", "bye"));
                 Assert.Contains("cs changed bye;js changed bye;", form.Xml);
             });
         }
@@ -62,7 +42,7 @@ namespace BravoRo.Tests
         {
             TestHost.InAspNet(() =>
             {
-                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "CTRL3_5"));
+                ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "Button", "xdoc_param_button", "CTRL3_5"));
                 Assert.Contains("cs clicked;js clicked;", form.Xml);
             });
         }
@@ -72,7 +52,7 @@ namespace BravoRo.Tests
         {
             TestHost.InAspNet(() =>
             {
-                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_1_my:field2", "xdoc_doc_0_1_my:field2", "11"));
+                ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_1_my:field2", "xdoc_doc_0_1_my:field2", "11"));
                 Assert.False(form.Valid);
                 Assert.Contains("cs: at most 10", form.Xhtml);
                 Assert.Contains("js: at most 10", form.Xhtml);
@@ -84,7 +64,7 @@ namespace BravoRo.Tests
         {
             TestHost.InAspNet(() =>
             {
-                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "View", "xdoc_param_view_id", "1"));
+                ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "View", "xdoc_param_view_id", "1"));
                 Assert.Contains("Second view", form.Xhtml);
                 Assert.Contains("cs switched;cs switched;", form.Xml);
             });
@@ -95,7 +75,7 @@ namespace BravoRo.Tests
         {
             TestHost.InAspNet(() =>
             {
-                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Submit"));
+                ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "Submit"));
                 Assert.Contains("cs submitted;", form.Xml);
                 Assert.Contains("The form was submitted successfully.", form.Xhtml);
             });
@@ -107,7 +87,7 @@ namespace BravoRo.Tests
             TestHost.InAspNet(() =>
             {
                 // the form's XML is the whole XML that OnSaveForm returns (cached in the session by OnLoad)
-                ObtaLioForm form = ObtaLioService.ReloadForm(Page(Build()));
+                ObtaLioForm form = ObtaLioService.ReloadForm(TestHost.PostBack(Build().Xhtml));
                 Assert.Contains("cs saved;", form.Xml);
             });
         }
@@ -119,7 +99,7 @@ namespace BravoRo.Tests
             TestHost.InAspNet(() =>
             {
                 foreach (string old in Directory.GetFiles(Servers.Mail)) File.Delete(old);
-                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "CTRL7_5"));
+                ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "Button", "xdoc_param_button", "CTRL7_5"));
                 string[] mails = Directory.GetFiles(Servers.Mail);
                 Assert.Single(mails);
                 string mail = File.ReadAllText(mails[0]).Replace("=\r\n", "").Replace("=\n", "");
@@ -141,7 +121,7 @@ namespace BravoRo.Tests
         {
             TestHost.InAspNet(() =>
             {
-                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "ObtaLio_ExportHTML4FF"));
+                ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "Button", "xdoc_param_button", "ObtaLio_ExportHTML4FF"));
                 string html = File.ReadAllText(Exported(form));
                 Assert.StartsWith("<html>", html);
                 Assert.Contains("hello", html);
@@ -153,7 +133,7 @@ namespace BravoRo.Tests
         {
             TestHost.InAspNet(() =>
             {
-                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "ObtaLio_ExportMHT"));
+                ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "Button", "xdoc_param_button", "ObtaLio_ExportMHT"));
                 string mht = File.ReadAllText(Exported(form));
                 Assert.StartsWith("MIME-Version: 1.0", mht);
                 Assert.Contains("hello", mht);
@@ -165,7 +145,7 @@ namespace BravoRo.Tests
         {
             TestHost.InAspNet(() =>
             {
-                ObtaLioForm form = ObtaLioService.UpdateForm(Page(Build(), "xdoc_param_command", "Button", "xdoc_param_button", "ObtaLio_ExportMHT"));
+                ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "Button", "xdoc_param_button", "ObtaLio_ExportMHT"));
                 Assert.StartsWith("%PDF-", File.ReadAllText(Exported(form)));
             }, "InlineFilePath", "/inline", "ExportPrintablePDF", "true");
         }

@@ -25,13 +25,11 @@ namespace BravoRo.Tests
                 form = client.buildFormByXML("onlyone.xsn", form.Xml.Replace("hello", "opened"), "");
                 Assert.Contains("value=\"opened\"", form.Xhtml);
 
-                string page = TestHost.PostBack(form.Xhtml, "xdoc_doc_0_0_my:field1", "saved");
-                form = client.reloadForm(TestHost.Context(page).Request, "");
+                form = client.reloadForm(TestHost.PostBack(form.Xhtml, "xdoc_doc_0_0_my:field1", "saved").Request, "");
                 Assert.Contains("<my:field1>saved</my:field1>", form.Xml);
                 Assert.True(form.Valid);
 
-                page = TestHost.PostBack(form.Xhtml, "xdoc_param_command", "View", "xdoc_param_view_id", "1");
-                form = client.updateForm(TestHost.Context(page).Request, "");
+                form = client.updateForm(TestHost.PostBack(form.Xhtml, "xdoc_param_command", "View", "xdoc_param_view_id", "1").Request, "");
                 Assert.False(form.Error, form.Message);
                 Assert.Contains("Second view of saved", form.Xhtml);
 

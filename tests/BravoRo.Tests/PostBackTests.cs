@@ -13,33 +13,11 @@ namespace BravoRo.Tests
 {
     public class PostBackTests
     {
-        /// <summary>
-        /// The fields the page of the form posts back: every input of its hidden form div (the full page, or the form part
-        /// of an AJAX answer), with the given fields (name, value, …) set.
-        /// </summary>
-        static string[] Fields(ObtaLioForm form, params string[] changes)
-        {
-            Assert.False(form.Error, form.Message);
-            string[] parts = form.Xhtml.Split(new[] { "----$ObtaLio_Separator$----" }, StringSplitOptions.None);
-            var page = new XmlDocument();
-            page.LoadXml(parts.Length > 1 ? "<div id='xdoc_form'>" + parts[1] + "</div>" : form.Xhtml);
-            var fields = new List<string>();
-            foreach (XmlElement input in page.SelectNodes("//div[@id='xdoc_form']/*[@name]"))
-            {
-                string name = input.GetAttribute("name");
-                int i = Array.IndexOf(changes, name);
-                fields.Add(name);
-                fields.Add(i >= 0 && i % 2 == 0 ? changes[i + 1] : input.Name == "textarea" ? input.InnerText : input.GetAttribute("value"));
-            }
-            for (int i = 0; i < changes.Length; i += 2)
-                if (!fields.Contains(changes[i])) { fields.Add(changes[i]); fields.Add(changes[i + 1]); }
-            return fields.ToArray();
-        }
-
         /// <summary>A post-back of the form's fields through ObtaLioService.UpdateForm.</summary>
         static ObtaLioForm Post(ObtaLioForm form, params string[] changes)
         {
-            return ObtaLioService.UpdateForm(TestHost.Post(Fields(form, changes)));
+            Assert.False(form.Error, form.Message);
+            return ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, changes));
         }
 
         static ObtaLioForm Open(params string[] fileAndText)
@@ -255,11 +233,11 @@ namespace BravoRo.Tests
             {
                 ObtaLioForm form = Open();
                 byte[] report = Encoding.UTF8.GetBytes("quarterly report");
-                string[] upload = Fields(form, "xdoc_param_command", "File", "xdoc_param_uploadfile_type", "xFileAttachment");
+                string[] upload = TestHost.Fields(form.Xhtml, "xdoc_param_command", "File", "xdoc_param_uploadfile_type", "xFileAttachment");
                 string answer = ObtaLioService.UpdateForm(TestHost.Post(upload, "report.txt", report)).Xhtml;
                 string content = Regex.Match(answer, "<div id='file_content'>(.*?)</div>").Groups[1].Value;
                 Assert.StartsWith("xdInlineFile:/InlineFiles/", content);
-                form = ObtaLioService.ReloadForm(TestHost.Post(Fields(form, "xdoc_doc_0_11_my:attachment", content)));
+                form = ObtaLioService.ReloadForm(TestHost.Post(TestHost.Fields(form.Xhtml, "xdoc_doc_0_11_my:attachment", content)));
                 Assert.False(form.Error, form.Message);
                 var file = (ObtaLioFileAttachment)Assert.Single(form.FindPostedFiles());
                 file.Decode();
@@ -276,9 +254,9 @@ namespace BravoRo.Tests
             {
                 ObtaLioForm form = Open();
                 byte[] gif = Convert.FromBase64String("R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==");
-                string answer = ObtaLioService.UpdateForm(TestHost.Post(Fields(form, "xdoc_param_command", "File", "xdoc_param_uploadfile_type", "xImage"), "dot.gif", gif)).Xhtml;
+                string answer = ObtaLioService.UpdateForm(TestHost.Post(TestHost.Fields(form.Xhtml, "xdoc_param_command", "File", "xdoc_param_uploadfile_type", "xImage"), "dot.gif", gif)).Xhtml;
                 string content = Regex.Match(answer, "<div id='file_content'>(.*?)</div>").Groups[1].Value;
-                form = ObtaLioService.ReloadForm(TestHost.Post(Fields(form, "xdoc_doc_0_12_my:picture", content)));
+                form = ObtaLioService.ReloadForm(TestHost.Post(TestHost.Fields(form.Xhtml, "xdoc_doc_0_12_my:picture", content)));
                 Assert.Contains("<my:picture>" + Convert.ToBase64String(gif) + "</my:picture>", form.Xml);
             });
         }
@@ -291,7 +269,7 @@ namespace BravoRo.Tests
                 ObtaLioForm form = Open();
                 string gif = "R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==";
                 string[] inks = { "UploadInk", gif, "UploadInk", "" };
-                string answer = ObtaLioService.UpdateForm(TestHost.Post(Fields(form, "xdoc_param_command", "LoadInkPictures").Concat(inks).ToArray())).Xhtml;
+                string answer = ObtaLioService.UpdateForm(TestHost.Post(TestHost.Fields(form.Xhtml, "xdoc_param_command", "LoadInkPictures").Concat(inks).ToArray())).Xhtml;
                 string url = Regex.Match(answer, "<div id='ink_picture_0'>(.*?)</div>").Groups[1].Value;
                 Assert.StartsWith("/InlineFiles/", url);
                 Assert.Equal(Convert.FromBase64String(gif), File.ReadAllBytes(HttpContext.Current.Server.MapPath(url)));

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Specialized;
+using System.Collections.Generic;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
@@ -128,16 +128,32 @@ namespace BravoRo.Tests
   <system.net><mailSettings><smtp><network host=""127.0.0.1"" port=""25""/></smtp></mailSettings></system.net>
 </configuration>";
 
-        /// <summary>What a page posts back: the named inputs of the form's XHTML, with the given names set to new values.</summary>
-        public static string PostBack(string xhtml, params string[] nameAndValue)
+        /// <summary>
+        /// The fields the page of a form posts back: every input of its hidden form div (the full page, or the form part
+        /// of an AJAX answer), with the given fields (name, value, …) set.
+        /// </summary>
+        public static string[] Fields(string xhtml, params string[] changes)
         {
-            var doc = new XmlDocument();
-            doc.LoadXml(xhtml);
-            var values = new NameValueCollection();
-            foreach (XmlElement input in doc.SelectNodes("//*[local-name()='input'][@name]"))
-                values[input.GetAttribute("name")] = input.GetAttribute("value");
-            for (int i = 0; i < nameAndValue.Length; i += 2) values[nameAndValue[i]] = nameAndValue[i + 1];
-            return string.Join("&", Array.ConvertAll(values.AllKeys, k => HttpUtility.UrlEncode(k) + "=" + HttpUtility.UrlEncode(values[k])));
+            string[] parts = xhtml.Split(new[] { "----$ObtaLio_Separator$----" }, StringSplitOptions.None);
+            var page = new XmlDocument();
+            page.LoadXml(parts.Length > 1 ? "<div id='xdoc_form'>" + parts[1] + "</div>" : xhtml);
+            var fields = new List<string>();
+            foreach (XmlElement input in page.SelectNodes("//div[@id='xdoc_form']/*[@name]"))
+            {
+                string name = input.GetAttribute("name");
+                int i = Array.IndexOf(changes, name);
+                fields.Add(name);
+                fields.Add(i >= 0 && i % 2 == 0 ? changes[i + 1] : input.Name == "textarea" ? input.InnerText : input.GetAttribute("value"));
+            }
+            for (int i = 0; i < changes.Length; i += 2)
+                if (!fields.Contains(changes[i])) { fields.Add(changes[i]); fields.Add(changes[i + 1]); }
+            return fields.ToArray();
+        }
+
+        /// <summary>The post-back of the page of a form, as the browser sends it, in the same session.</summary>
+        public static HttpContext PostBack(string xhtml, params string[] changes)
+        {
+            return Post(Fields(xhtml, changes));
         }
 
         // one user per application: every request shares the session
@@ -179,20 +195,6 @@ namespace BravoRo.Tests
                     20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
             SessionStateUtility.AddHttpSessionStateToContext(context, session);
             HttpContext.Current = context;
-            return context;
-        }
-
-        /// <summary>The page's post-back after form: its hidden inputs with the command and extra "&amp;name=value"s (which replace inputs of that name), in the same session.</summary>
-        public static HttpContext PostBack(ObtaLioForm form, string command, string extra = "")
-        {
-            var session = SessionStateUtility.GetHttpSessionStateFromContext(HttpContext.Current);
-            var query = new StringBuilder("xdoc_param_command=" + command + extra);
-            foreach (Match m in Regex.Matches(form.Xhtml, "name=\"([^\"]*)\" value=\"([^\"]*)\""))
-                if (m.Groups[1].Value != "xdoc_param_command" && !extra.Contains("&" + HttpUtility.UrlEncode(m.Groups[1].Value) + "="))
-                    query.Append("&" + HttpUtility.UrlEncode(m.Groups[1].Value) + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value)));
-            HttpContext context = Context(query.ToString());
-            SessionStateUtility.RemoveHttpSessionStateFromContext(context);
-            SessionStateUtility.AddHttpSessionStateToContext(context, session);
             return context;
         }
 
