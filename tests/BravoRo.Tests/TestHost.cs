@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
 using System.Xml;
 using Microsoft.CSharp;
-using BravoRo.Service;
 using Xunit;
 
 // the registry is static per AppDomain and the licence allows one XSN: the tests run one at a time

@@ -35,12 +35,8 @@ namespace BravoRo.Service.Worker
                 }
             }
             string removedPath = DOMUtil.getNodePath(itemElement);
-            XmlNode nextSibling = itemElement.NextSibling;
-            itemParentElement.RemoveChild(itemElement);
-
-            if (!isValid(form, itemParentElement))
+            if (!SchemaUtil.canRemoveChild(form, itemParentElement, itemElement))
             {
-                itemParentElement.InsertBefore(itemElement, nextSibling);
                 foreach (XmlElement createElement in createElementList)
                 {
                     itemParentElement.RemoveChild(createElement);
@@ -53,6 +49,7 @@ namespace BravoRo.Service.Worker
                 form.ModalMessageList.Add(err);
                 return;
             }
+            itemParentElement.RemoveChild(itemElement);
 
             // the removed item
             FormCalculatedFieldWorker.calcaulteStructureNode(form, itemElement);
@@ -91,20 +88,6 @@ namespace BravoRo.Service.Worker
                 FormCodeDispatchWorker.OnAfterChange(form, xpath, createElement, FormCodeDispatchWorker.Updated, false);
 
                 XFileAttachmentDecoder.try2CacheFile(form, context.XmlToEdit, createElement);
-            }
-        }
-
-        private static bool isValid(Form form, XmlElement parentElement)
-        {
-            try
-            {
-                SchemaValidation sv = new SchemaValidation(form);
-                sv.Validate();
-                return sv.IsValid(parentElement);
-            }
-            catch (Exception)
-            {
-                return false;
             }
         }
     }

@@ -118,22 +118,7 @@ namespace BravoRo.Service.Worker
                     shutDown.Invoke(model, new object[] { });
                 }
 
-                if (evt.Error != null)
-                {
-                    ManagedCode.IDOMNode iErrNode = (ManagedCode.IDOMNode)evt.Error.Node;
-
-                    FieldError err = new FieldError(FieldError.ProgramError,
-                        iErrNode.XmlNode, DOMUtil.getNodeJetId(iErrNode.XmlNode),
-                        evt.Error.ShortErrorMessage + "\n\n" + evt.Error.DetailedErrorMessage);
-                    err.ProgramErrorObject = evt.Error;
-                    form.FieldErrorList.Add(err);
-
-                    if (evt.Error.ErrorType != null && evt.Error.ErrorType.Equals(ManagedCode.Error.modal))
-                    {
-                        if (!form.DisableAction)
-                            form.ModalMessageList.Add(evt.Error.ShortErrorMessage + "\n\n" + evt.Error.DetailedErrorMessage);
-                    }
-                }
+                ScriptCodeOnValidateWorker.reportError(form, evt);
             }
             catch (System.Exception e)
             {

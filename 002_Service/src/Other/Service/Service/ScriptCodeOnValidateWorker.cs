@@ -112,6 +112,12 @@ namespace BravoRo.Service.Worker
             Object[] parms = {evt};
 			ctl.Run(procName, ref parms);
 
+            reportError(form, evt);
+        }
+
+        // the error an OnValidate handler reported: a field error, and a message if it is modal
+        internal static void reportError(Entity.Form form, ManagedCode.DataDOMEvent evt)
+        {
             if (evt.Error != null)
             {
                 ManagedCode.IDOMNode iErrNode = (ManagedCode.IDOMNode)evt.Error.Node;
