@@ -181,9 +181,14 @@ namespace BravoRo.Tests
             TestHost.InAspNet(() =>
             {
                 string file = Guid.NewGuid() + ".xml";
-                string messages = Submit("<xsf:submit><xsf:davAdapter name='dav' submitAllowed='yes'><xsf:folderURL value='" + Servers.Url + "files/forms'/><xsf:fileName value='" + file + "'/></xsf:davAdapter></xsf:submit>");
+                string connections = "<xsf:submit><xsf:davAdapter name='dav' submitAllowed='yes'><xsf:folderURL value='" + Servers.Url + "files/forms'/><xsf:fileName value='" + file + "'/></xsf:davAdapter></xsf:submit>";
+                string messages = Submit(connections);
                 Assert.True(File.Exists(Path.Combine(Servers.Www, "forms", file)), messages);
                 Assert.Contains("<my:field1>hello</my:field1>", File.ReadAllText(Path.Combine(Servers.Www, "forms", file)));
+                // the second submit replaces the file: the server answers 204 No Content, a success too
+                messages = Submit(connections);
+                Assert.DoesNotContain("Error", messages);
+                Assert.Contains("successfully", messages);
             });
         }
 

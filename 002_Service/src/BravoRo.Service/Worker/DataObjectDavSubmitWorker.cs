@@ -68,7 +68,7 @@ namespace BravoRo.Service.Worker {
             requestStream.Write(bytes, 0, bytes.Length);
             requestStream.Close();
             HttpWebResponse response = (HttpWebResponse) request.GetResponse();
-            if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Created) {
+            if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Created || response.StatusCode == HttpStatusCode.NoContent) {
                 if (form.HttpContext.Session != null) {
                     form.HttpContext.Session[davAdapter.Id] = loginConnection;
                 }
