@@ -1,7 +1,8 @@
 #!/bin/bash
 # Starts the SharePoint web parts' example on http://127.0.0.1:8091/ (fastcgi-mono-server4 on 127.0.0.1:9001 behind
 # nginx): builds 001 into example/bin, puts the template (tests/BravoRo.Tests/Data/basic, packed with gcab) into the
-# library "Shared Documents" and a form of it beside. "start-example.sh stop" stops both.
+# library "Shared Documents" and a form of it beside; serves stubs/SharePointWebServices at /_vti_bin.
+# "start-example.sh stop" stops both.
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"
 run=/tmp/bravoro-editpart        # the same folder as in nginx-example.conf
@@ -24,7 +25,8 @@ data="$here/../tests/BravoRo.Tests/Data/basic"
 
 mkdir -p "$run"
 export PATH="$here/../stubs:$PATH"    # extrac32.exe, the CAB extractor the service starts
-nohup fastcgi-mono-server4 /applications=/:"$here/example" /socket=tcp:127.0.0.1:9001 >"$run/fastcgi.log" 2>&1 &
+# the site and, at /_vti_bin, the stand-in for SharePoint's Lists and People services
+nohup fastcgi-mono-server4 /applications=/:"$here/example",/_vti_bin:"$here/../stubs/SharePointWebServices" /socket=tcp:127.0.0.1:9001 >"$run/fastcgi.log" 2>&1 &
 echo $! >"$run/fastcgi.pid"
 nginx -p "$here/" -c nginx-example.conf -e "$run/nginx-error.log"
 
