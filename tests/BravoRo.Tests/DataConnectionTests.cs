@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.ComponentModel;
 using System.Linq;
 using System.Net;
 using System.Data.Odbc;
@@ -287,7 +286,6 @@ namespace BravoRo.Tests
         /// <summary>Data/basic with a picker object in its view, built; the search post-back's answer.</summary>
         static string PickerSearch(string pickerObject, params string[] search)
         {
-            Servers.Start();
             ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", "view1.xsl", Put("basic", "view1.xsl", "<div>Field one:", pickerObject + "<div>Field one:")));
             ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
             return ObtaLioService.UpdateForm(TestHost.PostBack(form.Xhtml, search)).Xhtml;
@@ -298,6 +296,7 @@ namespace BravoRo.Tests
         {
             TestHost.InAspNet(() =>
             {
+                Servers.Start();
                 string answer = PickerSearch("<object classid='clsid:61e40d31-993d-4777-8fa0-19ca59b6d0bb' xd:server='" + Servers.Url + "' xd:SearchPeopleOnly='true'/>",
                     "xdoc_param_command", "SearchPrincipals", "xdoc_param_png_id", "0", "xdoc_param_png_search_text", "ann");
                 Assert.Contains("DisplayName: 'Ann Smith', AccountName: 'BRAVORO\\\\ann'", answer);
@@ -312,27 +311,10 @@ namespace BravoRo.Tests
             {
                 string answer = PickerSearch("<object classid='clsid:ad74fc20-e09f-4e47-8a87-1da49930867a'><param NAME='EntityName' VALUE='people'/><param NAME='MaxResults' VALUE='5'/></object>",
                     "xdoc_param_command", "SearchEXIItems", "xdoc_param_exi_id", "0", "xdoc_param_exi_search_text", "B");
-                Assert.Contains("var ObtaLio_EXIItems = {'Rows':[{'Fields':['Bob'], 'EIR':'2'}]};", answer);
+                // the stand-in's store (stubs/ItemPickerDataProvider/Entities.xml): people Ann (1) and Bob (2)
+                Assert.Contains("var ObtaLio_EXIItems = {'Headers':[{'Name':'id','IsIdentifierSet':true},{'Name':'name','IsIdentifierSet':false},{'Name':'city','IsIdentifierSet':false}],"
+                    + "'Rows':[{'Fields':['2','Bob','Rome'],'EIR':'2'}]};", answer);
             });
-        }
-    }
-
-    /// <summary>The item picker's data provider (setting BravoRo.ItemPicker.DataProviderAssembly): the rows of the entity's table whose name starts with the text.</summary>
-    [Description("ObtaLio ItemPicker, DataProviderClass")]
-    public class ItemProvider
-    {
-        public static string ReadList(string entityNamespace, string entityName, string systemInstanceName, string entityFinderName, string serverUrl, int maxResults, string searchText)
-        {
-            using (var db = new OdbcConnection(Servers.Odbc))
-            {
-                db.Open();
-                var command = new OdbcCommand("select id, name from " + entityName + " where name like ? order by id limit " + maxResults, db);
-                command.Parameters.AddWithValue("name", searchText + "%");
-                var rows = new System.Collections.Generic.List<string>();
-                using (var reader = command.ExecuteReader())
-                    while (reader.Read()) rows.Add("{'Fields':['" + reader.GetString(1) + "'], 'EIR':'" + reader.GetInt32(0) + "'}");
-                return "{'Rows':[" + string.Join(",", rows) + "]}";
-            }
         }
     }
 }

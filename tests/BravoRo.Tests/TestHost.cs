@@ -112,7 +112,7 @@ namespace BravoRo.Tests
     <add key=""BravoRo.Service.SmtpServer"" value=""SMTP""/>
     <add key=""BravoRo.Service.MailFrom"" value=""forms@bravoro.test""/>
     <add key=""BravoRo.Service.TempFolder"" value=""TEMP""/>
-    <add key=""BravoRo.ItemPicker.DataProviderAssembly"" value=""BravoRo.Tests""/>
+    <add key=""BravoRo.ItemPicker.DataProviderAssembly"" value=""ItemPickerDataProvider""/>
     <add key=""BravoRo.Service.InlineFilePath"" value=""/InlineFiles""/>
     <!--SETTINGS-->
   </appSettings>
