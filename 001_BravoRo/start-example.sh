@@ -20,7 +20,7 @@ fi
 dotnet build "$here/BravoRo.EditPart.csproj"
 
 data="$here/../tests/BravoRo.Tests/Data/basic"
-(cd "$data" && gcab -c -n "$lib/Forms/template.xsn" manifest.xsf myschema.xsd template.xml view1.xsl)
+(cd "$data" && gcab -c -n "$lib/Forms/template.xsn" *)
 [ -f "$lib/Sample.xml" ] || sed "s|href=\"basic.xsn\"|href=\"$url/Shared Documents/Forms/template.xsn\"|" "$data/template.xml" >"$lib/Sample.xml"
 
 mkdir -p "$run"
