@@ -50,6 +50,10 @@ namespace BravoRo.Tests
                     page.PostBack("document.getElementById('_0_0_my:name').blur()");
                     Assert.Equal("Hello Ann", page.Eval("document.getElementById('_0_1_my:greeting').value"));
 
+                    // a chosen picture is uploaded and shows in its control (js/obtalio.js sets its src from xd:inline)
+                    page.PostBack("ObtaLio_Upload('xImage', document.querySelector('img.xdInlinePicture').id, new File([Uint8Array.from(atob('" + Png + "'), c => c.charCodeAt(0))], 'red.png'))");
+                    Assert.Equal("4", page.Eval(PictureWidth));
+
                     // a row is added (placeholder), typed into, and the first one removed (context menu)
                     page.PostBack("document.getElementById('ObtaLio_Placeholder0').click()");
                     Assert.Equal("first,", page.Eval("Array.from(document.querySelectorAll('tr[id$=\"my:item\"] input')).map(i => i.value).join()"));
@@ -77,6 +81,11 @@ namespace BravoRo.Tests
                     Assert.Contains("<my:greeting>Hello Ann</my:greeting>", xml);
                     Assert.Contains("<my:status>clicked</my:status>", xml);
                     Assert.Contains("<my:items><my:item><my:desc>second</my:desc></my:item></my:items>", xml);
+                    Assert.Contains("<my:picture>" + Png + "</my:picture>", xml);
+
+                    // the saved XML opened again shows the picture again
+                    page.Submit("document.querySelector('input[value=\"Open this XML\"]').click()");
+                    Assert.Equal("4", page.Eval(PictureWidth));
                     page.Send("Browser.close", null);
                 }
             }
@@ -89,6 +98,10 @@ namespace BravoRo.Tests
                 if (started) Process.Start("bash", Path.Combine(TestHost.Root, "003_AbstractClient", "start-webclient.sh") + " stop").WaitForExit();
             }
         }
+
+        // a 4×4 PNG, and the width of the picture the form's inline picture control shows once it is loaded
+        const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAIAAAAmkwkpAAAAEElEQVR4nGP4z8AARwzEcQCukw/x0F8jngAAAABJRU5ErkJggg==";
+        const string PictureWidth = "new Promise(done => { var i = document.querySelector('img.xdInlinePicture'); if (i.complete) done(i.naturalWidth); else i.onload = i.onerror = () => done(i.naturalWidth); })";
 
         // clicks the shown item of the context menu with this caption
         static string MenuItem(string caption)

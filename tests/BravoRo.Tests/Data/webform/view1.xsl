@@ -21,6 +21,7 @@
 						</xsl:for-each>
 					</tbody>
 				</table>
+				<div>Picture: <img class="xdInlinePicture" hideFocus="1" title="" xd:CtrlId="CTRL8" xd:xctname="InlineImage" tabIndex="-1" xd:boundProp="xd:inline" xd:binding="my:picture" style="WIDTH: 50px; HEIGHT: 50px"><xsl:attribute name="xd:inline"><xsl:value-of select="my:picture"/></xsl:attribute></img></div>
 				<div class="optionalPlaceholder" xd:xmlToEdit="item_1" tabIndex="0" xd:action="xCollection::insert" style="WIDTH: 300px">Insert item</div>
 			</body>
 		</html>

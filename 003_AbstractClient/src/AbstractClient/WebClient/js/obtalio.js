@@ -308,6 +308,13 @@ function ObtaLio_InitView() {
 	});
 	ObtaLio_List('xdoc_data_datepicker_id_array').forEach(ObtaLio_AttachDatePicker);
 	ObtaLio_LoadInkPictures();
+	// inline pictures: xd:inline holds the inline file's URL (after "xdInlineFile:") or the picture's BASE64
+	view.querySelectorAll('img').forEach(function (img) {
+		var value = img.getAttribute(ObtaLio_Xd('inline'));
+		if (!value) return;
+		if (value.indexOf('xdInlineFile:') == 0) img.src = value.substring('xdInlineFile:'.length);
+		else img.src = 'data:image/' + (/^\/9j\//.test(value) ? 'jpeg' : /^R0lG/.test(value) ? 'gif' : /^Qk/.test(value) ? 'bmp' : 'png') + ';base64,' + value;
+	});
 	var names = ObtaLio_NonProofingNodeNameArrays && ObtaLio_NonProofingNodeNameArrays[ObtaLio_CurrentViewName];
 	if (names) view.querySelectorAll('[id]').forEach(function (c) {
 		names.forEach(function (n) { if (ObtaLio_PureId(c.id).slice(-n.length) == n) c.spellcheck = false; });
@@ -525,7 +532,8 @@ function ObtaLio_OnMenuClick(event, tr) {
 	var action = tr.getAttribute('action'), component = tr.getAttribute('component'), name = tr.getAttribute('xmltoedit');
 	ObtaLio_HideMenu();
 	if (action == 'switchView') ObtaLio_DoSwitchView(component);
-	else if (action == 'printableVersion') ObtaLio_DoButtonDirect('ObtaLio_ExportMHT', '');
+	// only Internet Explorer shows MHT; other browsers get the HTML printable version
+	else if (action == 'printableVersion') ObtaLio_DoButtonDirect(/MSIE |Trident\//.test(navigator.userAgent) ? 'ObtaLio_ExportMHT' : 'ObtaLio_ExportHTML4FF', '');
 	else if (action == 'noErrorFormatting') ObtaLio_$(ObtaLio_ViewId).classList.toggle('xdoc_no_error_formatting');
 	else if (name && component == 'xFileAttachment') ObtaLio_FileMenu(action);
 	else if (name) ObtaLio_Post('XmlToEdit', { xdoc_param_xml_to_edit_name: name, xdoc_param_xml_to_edit_action: component + '::' + action,
