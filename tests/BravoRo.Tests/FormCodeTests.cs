@@ -44,6 +44,10 @@ namespace BravoRo.Tests
             {
                 ObtaLioForm form = ObtaLioService.UpdateForm(TestHost.PostBack(Build().Xhtml, "xdoc_param_command", "Button", "xdoc_param_button", "CTRL3_5"));
                 Assert.Contains("cs clicked;js clicked;", form.Xml);
+                // the managed handler reaches the UI, the view and the DOM through the InfoPath interfaces
+                Assert.Contains("alert( 'cs alert' );", form.Xhtml);
+                Assert.Contains("Second view", form.Xhtml);
+                Assert.Contains("<note>fields 3</note>", form.Xml);
             });
         }
 

@@ -27,19 +27,13 @@ namespace FormCode
             node.text = node.text + entry + ";";
         }
 
-        // ObtaLio's Application: the whole XML kept in the session while the form is edited
-        private BravoRo.Service.ManagedCode.Application ObtaLio
-        {
-            get { return (BravoRo.Service.ManagedCode.Application)thisApplication; }
-        }
-
         [InfoPathEventHandler(EventType = InfoPathEventType.OnLoad)]
         public void OnLoad(DocReturnEvent e)
         {
             Log("cs load");
             XmlDocument whole = new XmlDocument();
             whole.LoadXml(thisXDocument.DOM.xml);
-            ObtaLio.CacheXmlDocumentInSession(whole);
+            thisApplication.CacheXmlDocumentInSession(whole);    // ObtaLio's: the whole XML kept in the session
         }
 
         [InfoPathEventHandler(MatchPath = "/my:myFields/my:field1", EventType = InfoPathEventType.OnAfterChange)]
@@ -52,6 +46,11 @@ namespace FormCode
         public void CTRL3_5_OnClick(DocActionEvent e)
         {
             Log("cs clicked");
+            thisXDocument.UI.Alert("cs alert");
+            thisXDocument.View.SwitchView("View 2");
+            IXMLDOMElement note = thisXDocument.DOM.createElement("note");
+            note.text = "fields " + thisXDocument.DOM.selectNodes("/my:myFields/*").length;
+            thisXDocument.DOM.documentElement.appendChild(note);
         }
 
         [InfoPathEventHandler(MatchPath = "/my:myFields/my:field2", EventType = InfoPathEventType.OnValidate)]
@@ -77,7 +76,7 @@ namespace FormCode
         // ObtaLio's save hook (found by name): the whole XML, with the edited values, is what the save keeps
         public XmlDocument ObtaLioService_OnSaveForm(DocReturnEvent e)
         {
-            XmlDocument whole = ObtaLio.LoadXmlDocumentInSession();
+            XmlDocument whole = thisApplication.LoadXmlDocumentInSession();
             XmlNamespaceManager ns = new XmlNamespaceManager(whole.NameTable);
             ns.AddNamespace("my", "http://schemas.microsoft.com/office/infopath/2003/myXSD/2010-01-01T00:00:00");
             whole.SelectSingleNode("/my:myFields/my:log", ns).InnerText = thisXDocument.DOM.selectSingleNode("/my:myFields/my:log").text + "cs saved;";
