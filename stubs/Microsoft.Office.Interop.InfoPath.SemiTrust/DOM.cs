@@ -158,37 +158,14 @@ namespace Microsoft.Office.Interop.InfoPath.SemiTrust
         DOMNodeList getElementsByTagName(string tagName);
         void normalize();
     }
-    // XMLText, XMLComment and XMLCDATASection do not declare IXMLDOMCharacterData: each interface holds its class's members
-    public interface IXMLDOMText : IXMLDOMNode
+    // XMLText, XMLComment and XMLCDATASection have IXMLDOMCharacterData's members (as in MSXML, these interfaces extend it)
+    public interface IXMLDOMText : IXMLDOMCharacterData
     {
-        string data { get; set; }
-        int length { get; }
-        string substringData(int offset, int count);
-        void appendData(string data);
-        void insertData(int offset, string data);
-        void deleteData(int offset, int count);
-        void replaceData(int offset, int count, string data);
         IXMLDOMText splitText(int offset);
     }
-    public interface IXMLDOMComment : IXMLDOMNode
+    public interface IXMLDOMComment : IXMLDOMCharacterData { }
+    public interface IXMLDOMCDATASection : IXMLDOMCharacterData
     {
-        string data { get; set; }
-        int length { get; }
-        string substringData(int offset, int count);
-        void appendData(string data);
-        void insertData(int offset, string data);
-        void deleteData(int offset, int count);
-        void replaceData(int offset, int count, string data);
-    }
-    public interface IXMLDOMCDATASection : IXMLDOMNode
-    {
-        string data { get; set; }
-        int length { get; }
-        string substringData(int offset, int count);
-        void appendData(string data);
-        void insertData(int offset, string data);
-        void deleteData(int offset, int count);
-        void replaceData(int offset, int count, string data);
         IXMLDOMText splitText(int offset);
     }
     public interface IXMLDOMProcessingInstruction : IXMLDOMNode
