@@ -26,8 +26,8 @@ namespace BravoRo.ServiceWebClientInstall.Example
                 int equals = arg.IndexOf('=');
                 if (arg == "/u")
                     uninstall = true;
-                else if (arg.StartsWith("/") && !File.Exists(arg))    // a path on Linux starts with "/" too
-                    context.Parameters[equals < 0 ? arg.Substring(1) : arg.Substring(1, equals - 1)] = equals < 0 ? "true" : arg.Substring(equals + 1);
+                else if (arg.StartsWith("/") && equals > 0)    // /Name=value; a path on Linux starts with "/" too
+                    context.Parameters[arg.Substring(1, equals - 1)] = arg.Substring(equals + 1);
                 else
                     assemblyPath = Path.GetFullPath(arg);
             }
