@@ -50,27 +50,11 @@ namespace BravoRo.Service.Worker
                             XmlElement insertElement = insertElementByPos(form, parentElement, createElement, pos, itemNode);
                             if (insertElement != null)
                             {
-                                EmptyXmlnsFormater.formatEmptyXmlns(insertElement);
-                                form.NewStructureNode = insertElement;
-
-                                FormMasterDetailContextWorker.updateMasterDetialContext(form, context, insertElement, false);
-                                XmlToEditUtil.domEventHandler(form, context, insertElement);
-                                FormCalculatedFieldWorker.calcaulteStructureNode(form, insertElement);
-
-                                //Form OnAfterChange event added 2010-09-13                      
-                                string xpath = DOMUtil.getNodePath(insertElement);
-                                FormCodeDispatchWorker.OnAfterChange(form, xpath, insertElement, FormCodeDispatchWorker.Updated, false);
-
-                                XFileAttachmentDecoder.try2CacheFile(form, context.XmlToEdit, insertElement);
+                                inserted(form, context, insertElement);
                             }
                             else
                             {
-                                string err = form.Manifest.FormConfiguration.GetCannotInsertSectionOrRowMessage(context.XmlToEdit.Name);
-                                if (err == null)
-                                {
-                                    err = MessageUtil.CannotInsertSectionOrRowMessage();
-                                }
-                                form.ModalMessageList.Add(err);
+                                cannotInsert(form, context);
                             }
                         }
                         else
@@ -78,33 +62,44 @@ namespace BravoRo.Service.Worker
                             if (SchemaUtil.canAppendChild(form, parentElement, createElement))
                             {
                                 parentElement.AppendChild(createElement);
-                                EmptyXmlnsFormater.formatEmptyXmlns(createElement);
-                     
-                                form.NewStructureNode = createElement;
-
-                                FormMasterDetailContextWorker.updateMasterDetialContext(form, context, createElement, false);
-                                XmlToEditUtil.domEventHandler(form, context, createElement);
-                                FormCalculatedFieldWorker.calcaulteStructureNode(form, createElement);
-
-                                //Form OnAfterChange event added 2010-09-13                      
-                                string xpath = DOMUtil.getNodePath(createElement);
-                                FormCodeDispatchWorker.OnAfterChange(form, xpath, createElement, FormCodeDispatchWorker.Updated, false);
-
-                                XFileAttachmentDecoder.try2CacheFile(form, context.XmlToEdit, createElement);
+                                inserted(form, context, createElement);
                             }
                             else
                             {
-                                string err = form.Manifest.FormConfiguration.GetCannotInsertSectionOrRowMessage(context.XmlToEdit.Name);
-                                if (err == null)
-                                {
-                                    err = MessageUtil.CannotInsertSectionOrRowMessage();
-                                }
-                                form.ModalMessageList.Add(err);
+                                cannotInsert(form, context);
                             }
                         }
                     }
                 }
             }
+        }
+
+        /// <summary>An element inserted into the form's XML: its structure, events, calculations and files.</summary>
+        internal static void inserted(Form form, XmlToEditContext context, XmlElement insertElement)
+        {
+            EmptyXmlnsFormater.formatEmptyXmlns(insertElement);
+            form.NewStructureNode = insertElement;
+
+            FormMasterDetailContextWorker.updateMasterDetialContext(form, context, insertElement, false);
+            XmlToEditUtil.domEventHandler(form, context, insertElement);
+            FormCalculatedFieldWorker.calcaulteStructureNode(form, insertElement);
+
+            //Form OnAfterChange event added 2010-09-13                      
+            string xpath = DOMUtil.getNodePath(insertElement);
+            FormCodeDispatchWorker.OnAfterChange(form, xpath, insertElement, FormCodeDispatchWorker.Updated, false);
+
+            XFileAttachmentDecoder.try2CacheFile(form, context.XmlToEdit, insertElement);
+        }
+
+        /// <summary>The schema does not let the section or row be inserted: the form's message, or the default one.</summary>
+        internal static void cannotInsert(Form form, XmlToEditContext context)
+        {
+            string err = form.Manifest.FormConfiguration.GetCannotInsertSectionOrRowMessage(context.XmlToEdit.Name);
+            if (err == null)
+            {
+                err = MessageUtil.CannotInsertSectionOrRowMessage();
+            }
+            form.ModalMessageList.Add(err);
         }
 
         private static XmlElement insertElementByPos(Form form, XmlElement parentElement, XmlElement insertElement, int pos, XmlNode itemNode)

@@ -41,12 +41,7 @@ namespace BravoRo.Service.Worker
                 {
                     itemParentElement.RemoveChild(createElement);
                 }
-                string err = form.Manifest.FormConfiguration.GetCannotInsertSectionOrRowMessage(context.XmlToEdit.Name);
-                if (err == null)
-                {
-                    err = MessageUtil.CannotInsertSectionOrRowMessage();
-                }
-                form.ModalMessageList.Add(err);
+                XmlXmlToEditInsertWorker.cannotInsert(form, context);
                 return;
             }
             itemParentElement.RemoveChild(itemElement);
@@ -77,17 +72,7 @@ namespace BravoRo.Service.Worker
             // the inserted elements
             foreach (XmlElement createElement in createElementList)
             {
-                EmptyXmlnsFormater.formatEmptyXmlns(createElement);
-                form.NewStructureNode = createElement;
-
-                FormMasterDetailContextWorker.updateMasterDetialContext(form, context, createElement, false);
-                XmlToEditUtil.domEventHandler(form, context, createElement);
-                FormCalculatedFieldWorker.calcaulteStructureNode(form, createElement);
-
-                string xpath = DOMUtil.getNodePath(createElement);
-                FormCodeDispatchWorker.OnAfterChange(form, xpath, createElement, FormCodeDispatchWorker.Updated, false);
-
-                XFileAttachmentDecoder.try2CacheFile(form, context.XmlToEdit, createElement);
+                XmlXmlToEditInsertWorker.inserted(form, context, createElement);
             }
         }
     }
