@@ -12,7 +12,7 @@ using System.Web.Configuration;
 
 namespace Microsoft.SharePoint
 {
-    public class SPSite
+    public class SPSite : IDisposable
     {
         private readonly string authority; // "http://host:port"
         private readonly string folder;
@@ -56,6 +56,11 @@ namespace Microsoft.SharePoint
         public SPWeb OpenWeb()
         {
             return new SPWeb(this);
+        }
+
+        // Nothing to release: the site is a folder.
+        public void Dispose()
+        {
         }
 
         public string MakeFullUrl(string url)
@@ -118,7 +123,7 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPWeb
+    public class SPWeb : IDisposable
     {
         internal SPWeb(SPSite site)
         {
@@ -132,8 +137,19 @@ namespace Microsoft.SharePoint
             get { return Site.Url; }
         }
 
-        // No effect here: there is no form digest to check.
+        // No effect here: the web parts check the form digest themselves (SPUtility.ValidateFormDigest).
         public bool AllowUnsafeUpdates { get; set; }
+
+        // The stand-in has no users or roles: every request acts as the site's owner, who holds every permission.
+        public bool DoesUserHavePermissions(SPBasePermissions permissions)
+        {
+            return true;
+        }
+
+        // Nothing to release, as for the site.
+        public void Dispose()
+        {
+        }
 
         public SPListCollection Lists
         {
@@ -149,6 +165,11 @@ namespace Microsoft.SharePoint
         {
             return new SPFolder(this, Site.SitePath(url));
         }
+    }
+
+    public enum SPBasePermissions
+    {
+        ManageWeb
     }
 
     public class SPFile

@@ -1,5 +1,5 @@
 // Plain stand-in for Microsoft SharePoint (a host program), keeping the site in a local folder.
-// Web part base class and the attributes 001's web parts use; the WebControls namespace only has to exist.
+// Web part base class and the attributes 001's web parts use, the context web, the form digest and the encoders.
 using System;
 using System.Web;
 using System.Web.Configuration;
@@ -74,6 +74,22 @@ namespace Microsoft.SharePoint.WebControls
 {
     public class SPControl : Control
     {
+        // The web of the site the request's URL lies in.
+        public static SPWeb GetContextWeb(HttpContext context)
+        {
+            return new SPSite(context.Request.Url.AbsoluteUri).OpenWeb();
+        }
+    }
+
+    // The hidden field __REQUESTDIGEST of a web part page's form; its value holds until the application restarts.
+    public class FormDigest : Control
+    {
+        internal static readonly string Digest = Guid.NewGuid().ToString("N");
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<input type=\"hidden\" name=\"__REQUESTDIGEST\" value=\"" + Digest + "\">");
+        }
     }
 }
 
@@ -85,6 +101,26 @@ namespace Microsoft.SharePoint.Utilities
         public static string UrlDecodeAsUrl(string url)
         {
             return Uri.UnescapeDataString(url);
+        }
+
+        // The text as it may stand inside a JavaScript string literal.
+        public static string ScriptEncode(string text)
+        {
+            return HttpUtility.JavaScriptStringEncode(text);
+        }
+
+        public static string HtmlEncode(string text)
+        {
+            return HttpUtility.HtmlEncode(text);
+        }
+    }
+
+    public static class SPUtility
+    {
+        // True when the posted form carries the digest a FormDigest control of this application wrote.
+        public static bool ValidateFormDigest()
+        {
+            return Microsoft.SharePoint.WebControls.FormDigest.Digest.Equals(HttpContext.Current.Request.Form["__REQUESTDIGEST"]);
         }
     }
 }

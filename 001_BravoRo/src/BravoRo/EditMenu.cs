@@ -87,11 +87,13 @@ namespace BravoRo.EditPart
 			output.Write( "<script>" );
 			output.Write( "function newFormWithEditPart(){" );
 			output.Write( "var templateUrl = '" + templateUrl + "';" );
-			output.Write( "var folderUrl = '" + folderUrl + "';" );
+			output.Write( "var folderUrl = '" + SPEncode.ScriptEncode( folderUrl ) + "';" );
 			output.Write( "var url = '" + EditPartPageUrl + "?initAction=new&templateUrl=' + templateUrl + '&folderUrl=' + folderUrl;" );
 			output.Write( "window.open( url , '' , '' );" );
 			output.Write( "}" );
 			output.Write( "</script>" );
+			web.Dispose();
+			site.Dispose();
 		}
 		
 		private String MenuScript = @"
