@@ -6,6 +6,7 @@ using System.Web;
 using System.Web.UI;
 using BravoRo.EditPart;
 using BravoRo.Service;
+using Microsoft.SharePoint.WebControls;
 using Xunit;
 
 namespace BravoRo.Tests
@@ -28,13 +29,14 @@ namespace BravoRo.Tests
             return lib;
         }
 
-        // the page with the part on it, requested with query
-        static string Render(Control part, string page, string query)
+        // the page with the form digest and the part on it, requested with query, or posted the form with it
+        static string Render(Control part, string page, string query, string form = null)
         {
             var output = new StringWriter();
             var p = new Page();
+            p.Controls.Add(new FormDigest());
             p.Controls.Add(part);
-            ((IHttpHandler)p).ProcessRequest(TestHost.Context(query, page, output));
+            ((IHttpHandler)p).ProcessRequest(form == null ? TestHost.Context(query, page, output) : TestHost.PostForm(page, query, form, output));
             HttpContext.Current.Response.Flush();
             return output.ToString();
         }
@@ -56,9 +58,9 @@ namespace BravoRo.Tests
                 string lib = Library();
                 string html = Render(new EditPane(), "EditPart.aspx", New);
                 Assert.Contains("value=\"hello\"", html);
-                html = Render(new EditPane(), "EditPart.aspx", New + "&" + Posted(html, "fileName", "first", "xdoc_doc_0_0_my:field1", "typed"));
+                html = Render(new EditPane(), "EditPart.aspx", New, Posted(html, "fileName", "first", "xdoc_doc_0_0_my:field1", "typed"));
                 Assert.Contains("<my:field1>typed</my:field1>", File.ReadAllText(Path.Combine(lib, "first.xml")));
-                Assert.Contains("name='fileUrl' value='" + Lib + "/first.xml'", html);
+                Assert.Contains("name='fileUrl' value=\"" + Lib + "/first.xml\"", html);
             });
         }
 
@@ -70,7 +72,7 @@ namespace BravoRo.Tests
                 string lib = Library();
                 string html = Render(new EditPane(), "EditPart.aspx", "initAction=edit&initFileURL=" + Lib + "/form.xml");
                 Assert.Contains("value=\"hello\"", html);
-                Render(new EditPane(), "EditPart.aspx", Posted(html, "xdoc_doc_0_0_my:field1", "changed"));
+                Render(new EditPane(), "EditPart.aspx", "", Posted(html, "xdoc_doc_0_0_my:field1", "changed"));
                 Assert.Contains("<my:field1>changed</my:field1>", File.ReadAllText(Path.Combine(lib, "form.xml")));
             });
         }

@@ -182,7 +182,13 @@ namespace BravoRo.Tests
                 write("\r\n");
             }
             write("--B--\r\n");
-            return WithSession(new HttpContext(new PostRequest(body.ToArray())));
+            return WithSession(new HttpContext(new PostRequest("xdoc.aspx", "", new StringWriter(), "multipart/form-data; boundary=B", body.ToArray())));
+        }
+
+        /// <summary>A POST of the URL-encoded form to the page, with the query.</summary>
+        public static HttpContext PostForm(string page, string query, string form, TextWriter output)
+        {
+            return WithSession(new HttpContext(new PostRequest(page, query, output, "application/x-www-form-urlencoded", System.Text.Encoding.UTF8.GetBytes(form))));
         }
 
         static HttpContext WithSession(HttpContext context)
@@ -197,12 +203,17 @@ namespace BravoRo.Tests
 
         class PostRequest : SimpleWorkerRequest
         {
+            readonly string contentType;
             readonly byte[] body;
-            public PostRequest(byte[] body) : base("xdoc.aspx", "", new StringWriter()) { this.body = body; }
+            public PostRequest(string page, string query, TextWriter output, string contentType, byte[] body) : base(page, query, output)
+            {
+                this.contentType = contentType;
+                this.body = body;
+            }
             public override string GetHttpVerbName() { return "POST"; }
             public override string GetKnownRequestHeader(int index)
             {
-                if (index == HeaderContentType) return "multipart/form-data; boundary=B";
+                if (index == HeaderContentType) return contentType;
                 if (index == HeaderContentLength) return body.Length.ToString();
                 return base.GetKnownRequestHeader(index);
             }

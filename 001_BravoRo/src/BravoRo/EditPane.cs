@@ -65,7 +65,7 @@ namespace BravoRo.EditPart
 					}
 					
 					buffer.Append( "<script language='JavaScript'>" );
-					buffer.Append( "document.title = '" + Title + "';" );
+					buffer.Append( "document.title = '" + SPEncode.ScriptEncode( Title ) + "';" );
 					buffer.Append( "</script>" );
 				}
 				else
@@ -138,6 +138,10 @@ namespace BravoRo.EditPart
 			String fileUrl = spFolder.Url + "/" + fileName + ".xml";
 			try
 			{
+				if( !SPUtility.ValidateFormDigest() )
+				{
+					throw new System.Security.SecurityException( "The form digest is not valid." );
+				}
 				spFolder.ParentWeb.AllowUnsafeUpdates = true;
 				spFolder.Files.Add( fileUrl, System.Text.Encoding.UTF8.GetBytes( form.xml ) );
 				fileUrl = spFolder.ParentWeb.Site.MakeFullUrl( fileUrl );
@@ -173,6 +177,10 @@ namespace BravoRo.EditPart
 				{
 					Form form = JetProxyHelper.getInstance().reloadForm( Page.Request, "" );
 					SPFile spFile = SPUtil.loadSPFile( xmlFile.fileUrl );
+					if( !SPUtility.ValidateFormDigest() )
+					{
+						throw new System.Security.SecurityException( "The form digest is not valid." );
+					}
 					spFile.ParentFolder.ParentWeb.AllowUnsafeUpdates = true;
 					spFile.SaveBinary( System.Text.Encoding.UTF8.GetBytes( form.xml ) );					
 					
@@ -211,7 +219,7 @@ namespace BravoRo.EditPart
 		
 		private void renderSave( String fileUrl, StringBuilder buffer )
 		{
-			buffer.Append( "<input type='hidden' name='fileUrl' value='" + fileUrl + "'>" );
+			buffer.Append( "<input type='hidden' name='fileUrl' value=\"" + SPEncode.HtmlEncode( fileUrl ) + "\">" );
 			buffer.Append( "<input type='hidden' name='action' value='save'>" );
 			renderButton( buffer );
 		}
