@@ -112,7 +112,7 @@ namespace BravoRo.Tests
                 Library();
                 Render(new EditPane(), "EditPart.aspx", New);
                 string html = Render(new Manager(), "Manager.aspx", "");
-                Assert.Contains("ObtaLio EditPart Manager.aspx?DelURI=\n" + Lib + "/Forms/template.xsn", html.Replace("\r", ""));
+                Assert.Contains("ObtaLio EditPart Manager.aspx?DelURI=\nhttp%3a%2f%2f127.0.0.1%2fLib%2fForms%2ftemplate.xsn", html.Replace("\r", ""));
                 html = Render(new Manager(), "Manager.aspx", "DelURI=" + Lib + "/Forms/template.xsn");
                 Assert.DoesNotContain(Lib, html);
                 Assert.Empty(ObtaLioService.List());

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.ComponentModel; 
+using System.Web;
 using System.Web.UI; 
 using System.Web.UI.WebControls; 
 using Microsoft.SharePoint; 
@@ -45,7 +46,7 @@ namespace BravoRo.EditPart
 			output.WriteLine( "</script>" );
 			
 			String DelURI = Context.Request.Params[ "DelURI" ];
-			if( DelURI != null )
+			if( DelURI != null && SPControl.GetContextWeb( Context ).DoesUserHavePermissions( SPBasePermissions.ManageWeb ) )
 			{
 				JetProxyHelper.getInstance().remove( DelURI );
 			}
@@ -74,10 +75,10 @@ namespace BravoRo.EditPart
 			{
 				output.WriteLine( "<tr>" );
 				output.WriteLine( "<td align='center' width='5%'><A href='ObtaLio EditPart Manager.aspx?DelURI=" );
-				output.WriteLine( templateURI );
+				output.WriteLine( HttpUtility.HtmlAttributeEncode( HttpUtility.UrlEncode( templateURI ) ) );
 				output.WriteLine( "'><font color='blue'>Del</A></A></FONT></td>" );
 				output.WriteLine( "<td align='left' width='94%'>" );
-				output.WriteLine( templateURI );
+				output.WriteLine( HttpUtility.HtmlEncode( templateURI ) );
 				output.WriteLine( "</td>" );
 				output.WriteLine( "</tr>" );
 			}
