@@ -507,7 +507,7 @@ namespace BravoRo.Service.Worker
 						controlScriptBuilder.Append( "unauth.auth = '"
 							+ ScriptHtmlUtil.formatMessage( unauthorizedConnection.AuthenticateType ) + "';" );
 						controlScriptBuilder.Append( "unauth.realm = '"
-							+ unauthorizedConnection.Realm + "';" );
+							+ ( unauthorizedConnection.Realm == null ? null : ScriptHtmlUtil.formatMessage( unauthorizedConnection.Realm ) ) + "';" );
 						controlScriptBuilder.Append( "unauthArray[ unauthArray.length ] = unauth;" );
 					}
 					
@@ -535,7 +535,9 @@ namespace BravoRo.Service.Worker
 					{
 						string buttonId = (string) form.ParamTable[JetConstant.XDOC_PARAM_BUTTON];
 						string source = (string) form.ParamTable[JetConstant.XDOC_PARAM_BUTTON_SOURCE];
-						controlScriptBuilder.Append( parentPrefix + "ObtaLio_DoButtonDirect( '" + buttonId + "', '" + source + "' );" );
+						controlScriptBuilder.Append( parentPrefix + "ObtaLio_DoButtonDirect( '"
+							+ ( buttonId == null ? null : ScriptHtmlUtil.formatMessage( buttonId ) ) + "', '"
+							+ ( source == null ? null : ScriptHtmlUtil.formatMessage( source ) ) + "' );" );
 					}
 					controlScriptBuilder.Append( "}");
 				}
