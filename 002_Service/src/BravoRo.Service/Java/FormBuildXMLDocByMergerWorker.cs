@@ -245,12 +245,12 @@ namespace BravoRo.Service
                     for (int i = 0; i < newXmlToEditList.Count; i++)
                     {
                         XmlToEdit newXmlToEdit = (XmlToEdit)newXmlToEditList[i];
-                        if (current.Item.StartsWith(newXmlToEdit.Item))
+                        if (isSameOrNestedPath(current.Item, newXmlToEdit.Item))
                         {
                             isNew = false;
                             break;
                         }
-                        else if (newXmlToEdit.Item.StartsWith(current.Item))
+                        else if (isSameOrNestedPath(newXmlToEdit.Item, current.Item))
                         {
                             //remove newXmlToEdit, because it is nested in current.
                             newXmlToEditList.Remove(newXmlToEdit);
@@ -263,6 +263,10 @@ namespace BravoRo.Service
                     }
                 }
                 return newXmlToEditList;
+            }
+            private static bool isSameOrNestedPath(string path, string parentPath)
+            {
+                return path.Equals(parentPath) || path.StartsWith(parentPath + "/");
             }
             private static void removeXmlToEditByImportAction(ArrayList xmlToEditList, ImportAction importAction)
             {
