@@ -287,18 +287,20 @@ namespace BravoRo.Service.Util
 				{
 					break;
 				}
+				XmlElement next = null;
 				foreach(XmlNode n in node.ChildNodes)
 				{
 					if (n is XmlElement)
 					{
                         XmlElement element = (XmlElement)n;
-                        if (element.LocalName.Equals(name))
+                        if (next == null && element.LocalName.Equals(name))
                         {
-                            node = element;
-                            foundNode = element;
+                            next = element;
                         }
                     }
                 }
+				node = next;
+				foundNode = next;
 			}
 			if (foundNode != null && i == names.Length)
 			{
