@@ -25,6 +25,21 @@ namespace BravoRo.Tests
         }
 
         [Fact]
+        public void OpenRulesGoOnPastAStopRuleWhoseConditionFails()
+        {
+            TestHost.InAspNet(() =>
+            {
+                string manifest = System.IO.File.ReadAllText(System.IO.Path.Combine(TestHost.Root, "tests", "BravoRo.Tests", "Data", "basic", "manifest.xsf")).Replace("</xsf:xDocumentClass>",
+                    "<xsf:onLoad><xsf:ruleSetAction ruleSet=\"open\"/></xsf:onLoad><xsf:ruleSets><xsf:ruleSet name=\"open\">"
+                    + "<xsf:rule caption=\"stop\" condition=\"/my:myFields/my:field1 = &quot;other&quot;\"><xsf:exitRuleSet/></xsf:rule>"
+                    + "<xsf:rule caption=\"mark\"><xsf:assignmentAction targetField=\"/my:myFields/my:field2\" expression=\"9\"/></xsf:rule></xsf:ruleSet></xsf:ruleSets></xsf:xDocumentClass>");
+                ObtaLioService.Register(TestHost.Context(), TestHost.Xsn("basic", "manifest.xsf", manifest));
+                ObtaLioForm form = ObtaLioService.BuildFormByTemplate(TestHost.Context(), "basic.xsn");
+                Assert.Contains("<my:field2>9</my:field2>", form.Xml);
+            });
+        }
+
+        [Fact]
         public void BuildFormByXmlShowsTheGivenValues()
         {
             TestHost.InAspNet(() =>

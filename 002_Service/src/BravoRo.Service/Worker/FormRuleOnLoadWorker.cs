@@ -173,7 +173,7 @@ namespace BravoRo.Service.Worker
 
 	                }
 	            
-	                if (rule.ExitRuleSet) 
+	                if (exist && rule.ExitRuleSet) 
 	                {
 			  break;
                         }
