@@ -493,6 +493,10 @@ namespace BravoRo.Service.Worker
             ArrayList list = new ArrayList();
             NamespaceResolver nsResolver = new NamespaceResolver(xslDoc);
             XmlElement element = DOMUtil.selectOneNode(xslDoc, "/xsl:stylesheet/xsl:template/xdActionTable:actionTable", nsResolver) as XmlElement;
+            if (element == null)
+            {
+                return list;
+            }
             string attribute = element.GetAttribute("sourceRoot");
             XmlNodeList list2 = DOMUtil.selectNodes(element, "xdActionTable:actions/xdActionTable:action[@enabled='1']", 0, nsResolver);
             foreach (XmlElement element3 in list2)
