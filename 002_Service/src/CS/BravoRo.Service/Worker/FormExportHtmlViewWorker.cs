@@ -38,7 +38,7 @@ namespace BravoRo.Service.Worker
                 String folderPath = form.HttpContext.Request.MapPath(form.Export.FolderName);
                 Directory.CreateDirectory(folderPath);
                 String mhtFilePath = folderPath + System.IO.Path.DirectorySeparatorChar + form.Export.FileName;
-                String fileType = form.Export.FileName.Substring(form.Export.FileName.LastIndexOf(".")).ToLower();
+                String fileType = System.IO.Path.GetExtension(form.Export.FileName).ToLower();
                 if (fileType.Equals(".mht") || fileType.Equals(".pdf"))
                 {
                     exportMht2File(form, mhtFilePath, fileType);
@@ -901,6 +901,7 @@ namespace BravoRo.Service.Worker
                 writeLine(mht, "------=_NextPart_000_0000_01C835D9.8A100460");
                 writeLine(mht, "Content-Type: image/" + image.Type);
                 writeLine(mht, "Content-Transfer-Encoding: base64");
+                writeLine(mht, "Content-ID: <" + image.ContentId + ">");
                 writeLine(mht, "Content-Location: " + image.ContentId);
                 writeLine(mht, "");
                 string s = Convert.ToBase64String(image.Content);
