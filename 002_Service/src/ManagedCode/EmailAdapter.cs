@@ -32,7 +32,7 @@ namespace BravoRo.Service.ManagedCode
         {
             get
             {
-                return emailAdapter.QueryAllowed;
+                return emailAdapter.SubmitAllowed;
             }
         }
 
