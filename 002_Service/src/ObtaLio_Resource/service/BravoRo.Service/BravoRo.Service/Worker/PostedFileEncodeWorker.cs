@@ -24,14 +24,14 @@ namespace BravoRo.Service.Worker
                 if (deniedUploadFileTypes != null) {
                     for (int i = 0; i < deniedUploadFileTypes.Length; ++i) {
                         if (lower.EndsWith("." + deniedUploadFileTypes[i].ToLower())) {
-                            return "<html><body>" + uploadedFile.FileName + " is denied for upload.</body></html>";
+                            return "<html><body>" + HttpUtility.HtmlEncode(uploadedFile.FileName) + " is denied for upload.</body></html>";
                         }
                     }
                 }
                 else if (lower.EndsWith(".aspx") || lower.EndsWith(".asmx") || lower.EndsWith(".asax")
                     || lower.EndsWith(".asp") || lower.EndsWith(".exe")
                     || lower.EndsWith(".msi") || lower.EndsWith(".dll")) {
-                    return "<html><body>" + uploadedFile.FileName + " is denied for upload.</body></html>";
+                    return "<html><body>" + HttpUtility.HtmlEncode(uploadedFile.FileName) + " is denied for upload.</body></html>";
                 }
 
                 name = Path.GetFileName(uploadedFile.FileName);
@@ -72,10 +72,10 @@ namespace BravoRo.Service.Worker
 
                 StringBuilder buffer2 = new StringBuilder();
                 buffer2.Append("<html><body>");
-                buffer2.Append("<div id='file_name'>" + name + "</div>"); 
-                buffer2.Append("<div id='file_path'>" + filePath + "</div>");
+                buffer2.Append("<div id='file_name'>" + HttpUtility.HtmlEncode(name) + "</div>"); 
+                buffer2.Append("<div id='file_path'>" + HttpUtility.HtmlEncode(filePath) + "</div>");
                 buffer2.Append("<div id='file_size'>" + fileSize + "</div>");
-                buffer2.Append("<div id='file_content'>" + JetConstant.xdInlineFile + filePath + "</div>");
+                buffer2.Append("<div id='file_content'>" + HttpUtility.HtmlEncode(JetConstant.xdInlineFile + filePath) + "</div>");
                 buffer2.Append(FUNC_Uploaded);
                 buffer2.Append(html);
                 buffer2.Append("</body></html>");
