@@ -207,13 +207,13 @@ namespace BravoRo.Service.Worker
             //if the structure's child elements has target, run it
             if (structureNode.ParentNode != null)
             {
-                XmlNodeList childElements = structureNode.SelectNodes(".//node()");
+                XmlNodeList childElements = structureNode.SelectNodes(".//node() | .//@*");
                 if (childElements.Count > 0)
                 {
                     FormBuildFieldListByXMLDocWorker.buildFieldListByXMLDoc(form, true);
                     foreach (XmlNode node in childElements)
                     {
-                        if (node is XmlElement || node is XmlAttribute)
+                        if ((node is XmlElement || node is XmlAttribute) && DOMUtil.isInDocument(node))
                         {
                             string xpath = DOMUtil.getNodePath(node);
                             foreach (CalculatedField calcField in form.Manifest.CalculatedFieldList)
