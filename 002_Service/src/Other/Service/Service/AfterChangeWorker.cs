@@ -37,7 +37,7 @@ namespace BravoRo.Service.Worker
 
                     if (xmlChangedNode is XmlElement)
                     {
-                        XmlText text = (XmlText)xmlChangedNode.SelectSingleNode("text()");
+                        XmlNode text = xmlChangedNode.SelectSingleNode("text()");
                         if (text != null)
                             textNode = text;
                         else
