@@ -128,7 +128,7 @@ namespace BravoRo.Service.EscapeRule
                         manifest.HtmlOnClickList = new ArrayList();
                     }
                     manifest.HtmlOnClickList.Add(htmlOnClick);
-                    break;
+                    continue;
                 }
 
                 if (rule.Caption.Equals("BravoRo.Rules.HtmlOnChange"))
@@ -161,7 +161,7 @@ namespace BravoRo.Service.EscapeRule
                         manifest.HtmlOnChangeList = new ArrayList();
                     }
                     manifest.HtmlOnChangeList.Add(htmlOnChange);
-                    break;
+                    continue;
                 }
 
                 if (rule.Caption.Equals("BravoRo.Rules.RefreshDefaultValueOnOpenXml"))
