@@ -22,7 +22,7 @@ namespace BravoRo.Service.Util
 			if (asIndex > 0)
 			{
 				int fromIndex = sql.IndexOf(" as ", asIndex);
-				int rightIndex = sql.IndexOf("}", fromIndex);
+				int rightIndex = fromIndex >= 0 ? sql.IndexOf("}", fromIndex) : -1;
 				string nsql = "";
 				if (rightIndex > 0)
 				{
