@@ -216,6 +216,20 @@ namespace BravoRo.Tests
         }
 
         [Fact]
+        public void PatternValidationAcceptsAValueTheWholePatternMatches()
+        {
+            TestHost.InAspNet(() =>
+            {
+                string manifest = File.ReadAllText(Path.Combine(TestHost.Root, "tests", "BravoRo.Tests", "Data", "postback", "manifest.xsf")).Replace("\t<xsf:customValidation>",
+                    "\t<xsf:customValidation><xsf:errorCondition match=\"/my:order/my:employee\" expressionContext=\".\" expression=\"not(xdUtil:Match(string(.), &quot;[a-z]*&quot;))\">"
+                    + "<xsf:errorMessage type=\"modeless\" shortMessage=\"Lower case\">Lower case letters only.</xsf:errorMessage></xsf:errorCondition>");
+                ObtaLioForm form = Post(Open("manifest.xsf", manifest), "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_0_my:employee", "xdoc_doc_0_0_my:employee", "ann");
+                Assert.DoesNotContain("Lower case letters only.", form.Xhtml);
+                Assert.True(form.Valid);
+            });
+        }
+
+        [Fact]
         public void AnUnknownCommandFails()
         {
             TestHost.InAspNet(() =>

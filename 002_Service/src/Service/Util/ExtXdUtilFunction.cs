@@ -29,7 +29,7 @@ namespace BravoRo.Service.Util
         public bool Match(string value, string pattern)
         {
             MatchCollection outcome = Regex.Matches(value, pattern);
-            if (outcome.Count == 1)
+            if (outcome.Count >= 1)
             {
                 Match match = outcome[0];
                 if (match.Index == 0 && match.Length == value.Length)
