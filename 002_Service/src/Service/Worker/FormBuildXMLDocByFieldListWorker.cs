@@ -15,7 +15,7 @@ namespace BravoRo.Service.Worker
 		public static void buildXMLDocByFieldList(Form form) {
 
 			foreach(Field field in form.FieldList) {
-				if(field.Name.IndexOf("@") > 0) {
+				if(field.Name.IndexOf("@") > 0 && !form.Manifest.FormFieldsCacheEnabled) {
 					//处理特殊字符
 					field.Value = field.Value.Replace("\n", "&#xA;");
 					field.Value = field.Value.Replace("\"", "&quot;");
