@@ -194,7 +194,7 @@ namespace BravoRo.Service.Worker
                             }
                             else
                             {
-                                uri = manifest.Doc.DocumentElement.GetNamespaceOfPrefix("");
+                                uri = manifest.Doc.DocumentElement.GetNamespaceOfPrefix(prefix);
 
                                 if (uri == null) uri = "";
                             }
