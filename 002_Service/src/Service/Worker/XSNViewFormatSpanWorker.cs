@@ -80,6 +80,10 @@ namespace BravoRo.Service.Worker
 				string refValue = refAttrValue;
 				if(refValue.StartsWith(".."))
 				{
+					while(refValue.StartsWith("../.."))
+					{
+						refValue = refValue.Substring(3);
+					}
 					refValue = refValue.Replace("..", "");
 				}
 				bool isFound = false;
