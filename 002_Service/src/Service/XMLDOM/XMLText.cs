@@ -257,9 +257,7 @@ namespace BravoRo.Service.ManagedCode
 			if(obj is IDOMNode)
 			{
 				IDOMNode node = (IDOMNode)obj;
-				if(node.XmlNode.Value != null
-					&& XmlNode.Value != null
-					&& node.XmlNode.Value.Equals(XmlNode.Value))
+				if(node.XmlNode.Equals(XmlNode))
 					return true;
 				else
 					return false;
