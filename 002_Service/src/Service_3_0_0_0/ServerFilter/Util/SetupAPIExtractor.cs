@@ -75,6 +75,11 @@ namespace BravoRo.Service.Util
 					//   WORD DosDate; WORD DosTime; WORD DosAttribs; WCHAR FullTargetName[MAX_PATH]; }
 					string nameInCabinet = Marshal.PtrToStringUni(Marshal.ReadIntPtr(param1));
 					string fullTargetName = Path.Combine(targetPath, nameInCabinet);
+					string rootPath = Path.GetFullPath(targetPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+					if (!Path.GetFullPath(fullTargetName).StartsWith(rootPath, StringComparison.OrdinalIgnoreCase))
+					{
+						throw new InvalidDataException("File name outside target folder: " + nameInCabinet);
+					}
 					if (fullTargetName.Length >= MAX_PATH)
 					{
 						throw new PathTooLongException(fullTargetName);
