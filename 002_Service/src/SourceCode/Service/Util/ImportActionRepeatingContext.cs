@@ -223,6 +223,7 @@ namespace BravoRo.Service.Util
 								if (SchemaUtil.canInsertBefore(_form, mainParentElement, cloneItemElement, mainItemElement))
 								{
 									mainParentElement.InsertBefore(cloneItemElement, mainItemElement);
+									mainItemElement = cloneItemElement;
 								}
 							}
 						}
