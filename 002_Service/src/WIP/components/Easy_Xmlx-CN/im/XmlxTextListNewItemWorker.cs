@@ -61,8 +61,10 @@ namespace BravoRo.Service.Worker
             {
                 String childNodeName = Util.ExpressionUtil.parseTargetNodeName(context.XmlToEdit.Item);
 
-                String parentPath = context.XmlToEdit.MultiSelectListBoxRef.Substring(0,
-                    context.XmlToEdit.MultiSelectListBoxRef.Length - childNodeName.Length - 1);
+                String parentPath = context.XmlToEdit.MultiSelectListBoxRef.Length > childNodeName.Length
+                    ? context.XmlToEdit.MultiSelectListBoxRef.Substring(0,
+                    context.XmlToEdit.MultiSelectListBoxRef.Length - childNodeName.Length - 1)
+                    : ".";
 
                 System.Xml.XmlElement parentElement = Util.DOMUtil.selectOneNode(contextNode, parentPath,
                     form.XmlNsResolver) as System.Xml.XmlElement;
