@@ -86,11 +86,11 @@ namespace BravoRo.Service.Worker
           String value = ruleNV[1].Trim().ToLower().Replace("px", "");
           if (name.Equals("width"))
           {
-            width = int.Parse(value);
+            int.TryParse(value, out width);
           }
           if (name.Equals("height"))
           {
-            height = int.Parse(value);
+            int.TryParse(value, out height);
           }
         }
       }
