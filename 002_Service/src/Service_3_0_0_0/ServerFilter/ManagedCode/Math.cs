@@ -37,7 +37,7 @@ namespace BravoRo.Service.ManagedCode
 					{
 						try
 						{
-							double doubleValue = Double.Parse(nodeValue);
+							double doubleValue = Double.Parse(nodeValue, System.Globalization.CultureInfo.InvariantCulture);
 							value += doubleValue;
 							count++;
 							hasValue = true;
@@ -77,7 +77,7 @@ namespace BravoRo.Service.ManagedCode
 					{
 						try
 						{
-							double doubleValue = Double.Parse(nodeValue);
+							double doubleValue = Double.Parse(nodeValue, System.Globalization.CultureInfo.InvariantCulture);
 							if (!hasValue)
 							{
 								value = doubleValue;
@@ -123,7 +123,7 @@ namespace BravoRo.Service.ManagedCode
 					{
 						try
 						{
-							double doubleValue = Double.Parse(nodeValue);
+							double doubleValue = Double.Parse(nodeValue, System.Globalization.CultureInfo.InvariantCulture);
 							if (!hasValue)
 							{
 								value = doubleValue;

@@ -88,7 +88,7 @@ namespace BravoRo.Service.Util
 				}
 				try
 				{
-					double numVal = Double.Parse(val);
+					double numVal = Double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					if (!minDeclared)
 					{
 						min = numVal;
@@ -130,7 +130,7 @@ namespace BravoRo.Service.Util
 				}
 				try
 				{
-					double numVal = Double.Parse(val);
+					double numVal = Double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					if (!maxDeclared)
 					{
 						max = numVal;
@@ -172,7 +172,7 @@ namespace BravoRo.Service.Util
 				}
 				try
 				{
-					double numVal = Double.Parse(val);
+					double numVal = Double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					sum = sum + numVal;
 					count ++;
 				}
