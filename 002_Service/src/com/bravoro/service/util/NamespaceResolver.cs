@@ -21,7 +21,7 @@ namespace BravoRo.Service.Util
 			if (!prefixTable.ContainsKey("msxsl"))
 			{
 				prefixTable.Add("msxsl", JetConstant.URI_XDMSXSL);
-				HashtableUtil.addSafety(uriTable, JetConstant.URI_XDMSXSL, "msxml");
+				HashtableUtil.addSafety(uriTable, JetConstant.URI_XDMSXSL, "msxsl");
 			}
 			if (!HasNamespace("msxsl"))
 			{
