@@ -32,7 +32,7 @@ namespace BravoRo.Service.Worker
 						if (table.TableName.Equals(adoAdapter.TableName))
 						{
 							updateRows(adoAdapter, recordElementList, table);
-							deleteRows(adoAdapter, recordElementList, table);
+							deleteRows(adoAdapter, recordElementList, table, table.Rows);
 							insertRows(adoAdapter, recordElementList, table, null);
 							break;
 						}
@@ -148,14 +148,14 @@ namespace BravoRo.Service.Worker
 						string childTableName = (string) childTable.ExtendedProperties[JetConstant.ObtaLioOriginalTableName];
 						XmlNodeList childRecordElementList = recordElement.SelectNodes("./*[local-name()='" + childTableName + "']");
 						updateRows(adoAdapter, childRecordElementList, relation.ChildTable);
-						deleteRows(adoAdapter, childRecordElementList, relation.ChildTable);
+						deleteRows(adoAdapter, childRecordElementList, relation.ChildTable, dataRow.GetChildRows(relation));
 						insertRows(adoAdapter, childRecordElementList, relation.ChildTable, dataRow);
 					}
 				}
 			}
 		}
 
-		private static void deleteRows(DataADOAdapter adoAdapter, XmlNodeList recordElementList, DataTable table)
+		private static void deleteRows(DataADOAdapter adoAdapter, XmlNodeList recordElementList, DataTable table, IEnumerable candidateRows)
 		{
 			ArrayList exclusiveRowList = new ArrayList();
 			foreach (XmlElement recordElement in recordElementList)
@@ -172,7 +172,7 @@ namespace BravoRo.Service.Worker
 			}
 
 			ArrayList deleteRowList = new ArrayList();
-			foreach (DataRow existsRow in table.Rows)
+			foreach (DataRow existsRow in candidateRows)
 			{
 				bool findFlag = false;
 				foreach (DataRow exclusiveRow in exclusiveRowList)
