@@ -102,7 +102,8 @@ namespace BravoRo.Service.Util
 
     private string getPrefix(XmlNode mergeItemNode)
     {
-      if (_importAction.concatenate.prefix != null
+      if (_importAction != null
+        && _importAction.concatenate.prefix != null
         && _importAction.concatenate.prefix.Trim().Length > 0
         && _importAction.concatenate.prefixType != null)
       {
@@ -144,7 +145,7 @@ namespace BravoRo.Service.Util
       }
       if (_mainItemNodeList.Count <= 0 && _mergeItemNodeList.Count > 0)
       {
-        if (_importAction.concatenate.isAttribute)
+        if (_importAction != null ? _importAction.concatenate.isAttribute : _mergeItemNodeList[0] is XmlAttribute)
         {
           XmlAttribute attrMergeNode = _mergeItemNodeList[0] as XmlAttribute;
           if (this.mainContextNode != null)
