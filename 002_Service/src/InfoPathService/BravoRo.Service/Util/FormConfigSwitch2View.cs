@@ -6,7 +6,7 @@ using BravoRo.Service.Entity;
 namespace BravoRo.Service.Util
 {
 	/// <summary>
-	/// Summary description for FormConfigSwitch2View4.
+	/// Summary description for FormConfigSwitch2View.
 	/// </summary>
 	public class FormConfigSwitch2View : FormConfigElement
 	{
