@@ -42,7 +42,7 @@ namespace BravoRo.EditPart
 		{
 			try
 			{
-				outputNewFormFucntion( output );
+				outputNewFormFunction( output );
 				output.Write( MenuScript.Replace( "$BravoRo.EditPart.PageUrl$", EditPartPageUrl ) );
 			}
 			catch( Exception e )
@@ -52,7 +52,7 @@ namespace BravoRo.EditPart
 			}
 		}
 		
-		private void outputNewFormFucntion( HtmlTextWriter output )
+		private void outputNewFormFunction( HtmlTextWriter output )
 		{
 			String url = Page.Request.Url.AbsoluteUri;
 			url = SPEncode.UrlDecodeAsUrl( url );

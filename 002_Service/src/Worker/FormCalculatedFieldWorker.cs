@@ -185,7 +185,7 @@ namespace BravoRo.Service.Worker
                 }
             }
         }
-        public static void calcaulteStructureNode(Form form, XmlNode structureNode)
+        public static void calculateStructureNode(Form form, XmlNode structureNode)
         {
             if (structureNode == null || form.Manifest.CalculatedFieldList == null)
             {

@@ -13,7 +13,7 @@ namespace BravoRo.Service.Worker
     {
 		//______________________________________________________________________
 
-    	public static void updateMasterDetialContext(Form form, XmlToEditContext context, XmlElement curElement, bool isDelete) {
+    	public static void updateMasterDetailContext(Form form, XmlToEditContext context, XmlElement curElement, bool isDelete) {
 
 			if (context.XmlToEdit.ViewContext != null && context.XmlToEdit.ViewContext.Length > 0) {
 				

@@ -80,9 +80,9 @@ namespace BravoRo.Service.Worker
             EmptyXmlnsFormater.formatEmptyXmlns(insertElement);
             form.NewStructureNode = insertElement;
 
-            FormMasterDetailContextWorker.updateMasterDetialContext(form, context, insertElement, false);
+            FormMasterDetailContextWorker.updateMasterDetailContext(form, context, insertElement, false);
             XmlToEditUtil.domEventHandler(form, context, insertElement);
-            FormCalculatedFieldWorker.calcaulteStructureNode(form, insertElement);
+            FormCalculatedFieldWorker.calculateStructureNode(form, insertElement);
 
             //Form OnAfterChange event added 2010-09-13                      
             string xpath = DOMUtil.getNodePath(insertElement);

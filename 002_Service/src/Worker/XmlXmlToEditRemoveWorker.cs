@@ -29,7 +29,7 @@ namespace BravoRo.Service.Worker
 								doRemoveAncestors(form, foundParentElement, context.XmlToEdit.RemoveAncestors);
 							}
 						}
-						FormCalculatedFieldWorker.calcaulteStructureNode( form, foundAttr);
+						FormCalculatedFieldWorker.calculateStructureNode( form, foundAttr);
 	                    FormCodeDispatchWorker.OnAfterChange(form, nodePath, foundAttr, FormCodeDispatchWorker.Updated, false);
 					}
 					else
@@ -44,7 +44,7 @@ namespace BravoRo.Service.Worker
                     if (SchemaUtil.canRemoveChild(form, foundParentElement, foundElement))
 					{
                         String nodePath = DOMUtil.getNodePath(foundElement);
-						FormMasterDetailContextWorker.updateMasterDetialContext(form, context, foundElement, true);
+						FormMasterDetailContextWorker.updateMasterDetailContext(form, context, foundElement, true);
 						foundParentElement.RemoveChild(foundElement);
 
 						if (context.XmlToEdit.RemoveAncestors > 0)
@@ -54,7 +54,7 @@ namespace BravoRo.Service.Worker
 								doRemoveAncestors(form, foundParentElement, context.XmlToEdit.RemoveAncestors);
 							}
 						}
-						FormCalculatedFieldWorker.calcaulteStructureNode( form, foundElement);
+						FormCalculatedFieldWorker.calculateStructureNode( form, foundElement);
                         FormCodeDispatchWorker.OnAfterChange(form, nodePath, foundElement, FormCodeDispatchWorker.Updated, false);
 					}
 					else
@@ -83,7 +83,7 @@ namespace BravoRo.Service.Worker
 						if ( SchemaUtil.canRemoveAttr( form, foundParentElement, foundAttr ) ){
 							foundParentElement.RemoveAttributeNode( foundAttr );
 							needRemoveAncestorsParentElement = foundParentElement;
-							FormCalculatedFieldWorker.calcaulteStructureNode( form, foundAttr);
+							FormCalculatedFieldWorker.calculateStructureNode( form, foundAttr);
 						}
 					}
 					else if (foundNode is XmlElement ){
@@ -91,7 +91,7 @@ namespace BravoRo.Service.Worker
 						if ( SchemaUtil.canRemoveChild( form, foundParentElement, foundElement ) ){
 							foundParentElement.RemoveChild( foundElement );
 							needRemoveAncestorsParentElement = foundParentElement;
-							FormCalculatedFieldWorker.calcaulteStructureNode( form, foundElement);
+							FormCalculatedFieldWorker.calculateStructureNode( form, foundElement);
 						}
 					} 
 				}

@@ -47,7 +47,7 @@ namespace BravoRo.Service.Worker
             itemParentElement.RemoveChild(itemElement);
 
             // the removed item
-            FormCalculatedFieldWorker.calcaulteStructureNode(form, itemElement);
+            FormCalculatedFieldWorker.calculateStructureNode(form, itemElement);
             FormCodeDispatchWorker.OnAfterChange(form, removedPath, itemElement, FormCodeDispatchWorker.Updated, false);
 
             // the attributes of the fragment

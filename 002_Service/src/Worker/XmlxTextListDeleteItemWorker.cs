@@ -71,7 +71,7 @@ namespace BravoRo.Service.Worker
                             String fullPath = DOMUtil.getNodePath(element);
 
                             parentElement.RemoveChild(element);
-                            FormCalculatedFieldWorker.calcaulteStructureNode(form, element);
+                            FormCalculatedFieldWorker.calculateStructureNode(form, element);
                             FormCodeDispatchWorker.OnAfterChange(form, fullPath, element, FormCodeDispatchWorker.Updated, false);
                         }
 
@@ -112,7 +112,7 @@ namespace BravoRo.Service.Worker
                         String fullPath = DOMUtil.getNodePath(itemElement);
 
                         collectionElement.RemoveChild(itemElement);
-                        FormCalculatedFieldWorker.calcaulteStructureNode(form, itemElement);
+                        FormCalculatedFieldWorker.calculateStructureNode(form, itemElement);
                         FormCodeDispatchWorker.OnAfterChange(form, fullPath, itemElement, FormCodeDispatchWorker.Updated, false);
                     }
                 }

@@ -50,7 +50,7 @@ namespace BravoRo.Service.Worker
                     form.NewStructureNode = newItemElement;
 
                     Util.XmlToEditUtil.domEventHandler(form, context, newItemElement);
-                    FormCalculatedFieldWorker.calcaulteStructureNode(form, newItemElement);
+                    FormCalculatedFieldWorker.calculateStructureNode(form, newItemElement);
 
                     String path = DOMUtil.getNodePath(newItemElement);
                     FormCodeDispatchWorker.OnAfterChange(form, path, newItemElement,
@@ -92,7 +92,7 @@ namespace BravoRo.Service.Worker
                             form.NewStructureNode = newItemElement;
 
                             Util.XmlToEditUtil.domEventHandler(form, context, newItemElement);
-                            FormCalculatedFieldWorker.calcaulteStructureNode(form, newItemElement);
+                            FormCalculatedFieldWorker.calculateStructureNode(form, newItemElement);
 
                             String path = DOMUtil.getNodePath(newItemElement);
                             FormCodeDispatchWorker.OnAfterChange(form, path, newItemElement,
@@ -112,7 +112,7 @@ namespace BravoRo.Service.Worker
                         form.NewStructureNode = newItemElement;
 
                         Util.XmlToEditUtil.domEventHandler(form, context, newItemElement);
-                        FormCalculatedFieldWorker.calcaulteStructureNode(form, newItemElement);
+                        FormCalculatedFieldWorker.calculateStructureNode(form, newItemElement);
 
                         String path = DOMUtil.getNodePath(newItemElement);
                         FormCodeDispatchWorker.OnAfterChange(form, path, newItemElement,
@@ -146,7 +146,7 @@ namespace BravoRo.Service.Worker
 						form.NewStructureNode = newItemElm;
 
 						Util.XmlToEditUtil.domEventHandler(form, context, newItemElm);
-						FormCalculatedFieldWorker.calcaulteStructureNode(form, newItemElm);
+						FormCalculatedFieldWorker.calculateStructureNode(form, newItemElm);
                         
 						String path = DOMUtil.getNodePath(newItemElm);
 						FormCodeDispatchWorker.OnAfterChange(form, path, newItemElm,
@@ -161,7 +161,7 @@ namespace BravoRo.Service.Worker
 						form.NewStructureNode = newItemElm;
 
 						Util.XmlToEditUtil.domEventHandler(form, context, newItemElm);
-						FormCalculatedFieldWorker.calcaulteStructureNode(form, newItemElm);
+						FormCalculatedFieldWorker.calculateStructureNode(form, newItemElm);
                         
 						String path = DOMUtil.getNodePath(newItemElm);
 						FormCodeDispatchWorker.OnAfterChange(form, path, newItemElm,
