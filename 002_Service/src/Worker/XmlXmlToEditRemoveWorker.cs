@@ -11,7 +11,7 @@ namespace BravoRo.Service.Worker
 		{
 			XmlDocument doc = context.Doc;
 			XmlNode foundNode = context.ItemNode;
-			XmlNode foundParentNode = foundNode is XmlAttribute ? ((XmlAttribute)foundNode).OwnerElement : foundNode.ParentNode;
+			XmlNode foundParentNode = DOMUtil.getOwnerNode(foundNode);
 			if ( foundParentNode is XmlElement ){
 				XmlElement foundParentElement = (XmlElement)foundParentNode;
 				if ( foundNode is XmlAttribute ){
@@ -75,7 +75,7 @@ namespace BravoRo.Service.Worker
 			XmlElement needRemoveAncestorsParentElement = null;
 			
 			foreach (XmlNode foundNode in nodeList){
-				XmlNode foundParentNode = foundNode is XmlAttribute ? ((XmlAttribute)foundNode).OwnerElement : foundNode.ParentNode;
+				XmlNode foundParentNode = DOMUtil.getOwnerNode(foundNode);
 				if ( foundParentNode is XmlElement ){
 					XmlElement foundParentElement = (XmlElement)foundParentNode;
 					if ( foundNode is XmlAttribute ){
