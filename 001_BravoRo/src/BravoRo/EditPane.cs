@@ -138,10 +138,7 @@ namespace BravoRo.EditPart
 			String fileUrl = spFolder.Url + "/" + fileName + ".xml";
 			try
 			{
-				if( !SPUtility.ValidateFormDigest() )
-				{
-					throw new System.Security.SecurityException( "The form digest is not valid." );
-				}
+				validateFormDigest();
 				spFolder.ParentWeb.AllowUnsafeUpdates = true;
 				spFolder.Files.Add( fileUrl, System.Text.Encoding.UTF8.GetBytes( form.xml ) );
 				fileUrl = spFolder.ParentWeb.Site.MakeFullUrl( fileUrl );
@@ -177,10 +174,7 @@ namespace BravoRo.EditPart
 				{
 					Form form = JetProxyHelper.getInstance().reloadForm( Page.Request, "" );
 					SPFile spFile = SPUtil.loadSPFile( xmlFile.fileUrl );
-					if( !SPUtility.ValidateFormDigest() )
-					{
-						throw new System.Security.SecurityException( "The form digest is not valid." );
-					}
+					validateFormDigest();
 					spFile.ParentFolder.ParentWeb.AllowUnsafeUpdates = true;
 					spFile.SaveBinary( System.Text.Encoding.UTF8.GetBytes( form.xml ) );					
 					
@@ -204,6 +198,15 @@ namespace BravoRo.EditPart
 			else
 			{
 				buffer.Append( "Cannot open the form.<br>" );
+			}
+		}
+		
+		// A form is written only from a post of the page's own form: SharePoint's form digest.
+		private static void validateFormDigest()
+		{
+			if( !SPUtility.ValidateFormDigest() )
+			{
+				throw new System.Security.SecurityException( "The form digest is not valid." );
 			}
 		}
 		
