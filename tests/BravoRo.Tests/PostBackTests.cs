@@ -62,6 +62,25 @@ namespace BravoRo.Tests
         }
 
         [Fact]
+        public void TypedMarkupCharactersAreKeptAsTyped()
+        {
+            // with the form's fields cached in the session, the posted value is set into the cached XML
+            TestHost.InAspNet(() =>
+            {
+                ObtaLioForm form = Post(Open(), "xdoc_param_command", "Refresh", "xdoc_param_update_id", "_0_0_my:employee", "xdoc_doc_0_0_my:employee", "A & B");
+                Assert.Contains("<my:employee>A &amp; B</my:employee>", form.Xml);
+            }, "EnableFormFieldsCache", "true");
+            // the XML before the last change, rebuilt from the posted fields, holds an attribute's apostrophe
+            TestHost.InAspNet(() =>
+            {
+#pragma warning disable 618
+                string xml = ObtaLioService.RecoverNonDirtyFormXml(TestHost.PostBack(Open().Xhtml, "xdoc_doc_0_my:order@xml:lang", "it's"));
+#pragma warning restore 618
+                Assert.Contains("xml:lang=\"it's\"", xml);
+            });
+        }
+
+        [Fact]
         public void RulesOfARowOrOfAButtonInARowActOnThatRow()
         {
             TestHost.InAspNet(() =>

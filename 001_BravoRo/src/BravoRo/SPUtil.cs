@@ -30,7 +30,10 @@ namespace BravoRo.EditPart
 		public static Stream loadFileStream( String fileUrl )
 		{
 			SPFile spFile = loadSPFile( fileUrl );
+			SPWeb web = spFile.ParentFolder.ParentWeb;
 			Stream fileStream = new MemoryStream( spFile.OpenBinary() );
+			web.Dispose();
+			web.Site.Dispose();
 			return fileStream;
 		}
 		

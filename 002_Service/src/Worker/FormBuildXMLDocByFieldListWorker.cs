@@ -14,14 +14,6 @@ namespace BravoRo.Service.Worker
 
 		public static void buildXMLDocByFieldList(Form form) {
 
-			foreach(Field field in form.FieldList) {
-				if(field.Name.IndexOf("@") > 0 && !form.Manifest.FormFieldsCacheEnabled) {
-					//处理特殊字符
-					field.Value = field.Value.Replace("\n", "&#xA;");
-					field.Value = field.Value.Replace("\"", "&quot;");
-					field.Value = field.Value.Replace("'", "&#39;");
-				}
-			}
 			///////
 			if(form.Manifest.FormFieldsCacheEnabled) {
 				string cachedFormXml = FormSession.restoreFormXml(form);
@@ -38,7 +30,7 @@ namespace BravoRo.Service.Worker
 						if(field.IsRichText) {
 							node.InnerXml = field.Value;
 						} else {
-							DOMUtil.setNodeValue(node, field.Value);
+							DOMUtil.setNodeValue(node, System.Web.HttpUtility.HtmlDecode(field.Value));
 						}
 					}
 				}
@@ -135,7 +127,8 @@ namespace BravoRo.Service.Worker
 			
 			xmlBuffer.Append(attrName);
 			xmlBuffer.Append("='");
-			xmlBuffer.Append(field.Value);
+			//处理特殊字符
+			xmlBuffer.Append(field.Value.Replace("\n", "&#xA;").Replace("\"", "&quot;").Replace("'", "&#39;"));
 			xmlBuffer.Append("'");
 			if(i < attrFieldList.Count - 1) {
 			    xmlBuffer.Append(" ");
